@@ -1,0 +1,29 @@
+using Newtonsoft.Json;
+
+namespace SolsaVex.Model
+{
+    /// <summary>
+    /// Sends both the old and the new rating, so the stored total can be adjusted without first
+    /// reading the old value.
+    /// </summary>
+    public class TutorRatingInfo
+    {
+        public int TutorID { get; set; }
+
+        public int PreviousRating { get; set; }
+
+        public int NewRating { get; set; }
+    }
+
+    /// <summary>
+    /// Empty strings by default, so an unset filter is sent as blank and never as null.
+    /// </summary>
+    public class TutorFilters
+    {
+        public string Name { get; set; } = "";
+
+        public string Location { get; set; } = "";
+
+        public string Subject { get; set; } = "";
+    }
+}

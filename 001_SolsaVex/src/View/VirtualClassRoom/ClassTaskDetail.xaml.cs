@@ -1,0 +1,125 @@
+using SolsaVex.AppLogic;
+using SolsaVex.Model;
+using SolsaVex.QuavoVo;
+using SolsaVex.Services.Authontication;
+using SolsaVex.ViewModel;
+using Plugin.FilePicker;
+using Plugin.FilePicker.Abstractions;
+using System;
+using System.Linq;
+using System.Net.Http;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+namespace SolsaVex.View.VirtualClassRoom
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ClassTaskDetail : ContentPage
+    {
+        MultipartFormDataContent content { get; set; }
+        public VMClassTaskDetail VMModel { get; set; }
+        public ClassTaskDetail(ClassTask classTask)
+        {
+            InitializeComponent();
+
+            VMModel = new VMClassTaskDetail(classTask);
+
+            BindingContext = VMModel;
+            GetSubmissionRecordAsync();
+            AppEvents.Instance.LogScreenviews("ClassTaskDetail");
+        }
+
+        async void GetSubmissionRecordAsync()
+        {
+            await VMModel.RefreshDataAsync();
+        }
+
+        private void OnWebUrlClick(object sender, EventArgs e)
+        {
+
+            VMWebPage vmWebPage = new VMWebPage();
+            vmWebPage.WebPageURL = VMModel.URL;
+            vmWebPage.ShowAds = false;
+            vmWebPage.Context = ContextID.Unknown;
+            Navigation.PushAsync(new WebPage(vmWebPage));
+        }
+
+        private async void UploadSubmissionButton_OnClickedAsync(object sender, EventArgs e)
+        {
+            try
+            {
+                var maxValue = 1f;
+                var progressmax = 10f;
+                bool istimerRunning = true;
+                var progress = 0.0f;
+                Submission submission = null;
+
+                Device.StartTimer(TimeSpan.FromSeconds(2), () =>
+                {
+                    if (submission != null || progress >= maxValue)
+                    {
+                        istimerRunning = false;
+                        VMModel.ShowProgressBar = false;
+                    }
+                    else
+                    {
+                        progress += maxValue / progressmax;
+                        UploadProgressBar.ProgressTo(progress, 500, Easing.Linear);
+                    }
+                    return istimerRunning;
+                });
+
+                var file = await CrossFilePicker.Current.PickFile();
+
+                if (file == null)
+                {
+                    return;
+                }
+
+                this.VMModel.ShowProgressBar = true;
+                content = new MultipartFormDataContent();
+                content.Add(new StreamContent(file.GetStream()), "File", file.FileName);
+                var myContent = new StringContent(VMModel.ClassTaskID.ToString());
+                var myUserID = new StringContent(B2CAuthService.CurrentUser.UserIdentifier);
+                var comment = new StringContent(VMModel.Submission.Comment == null ? "" : VMModel.Submission.Comment);
+                var url = new StringContent(VMModel.Submission.URL == null ? "" : VMModel.Submission.URL);
+                var SubmissionID = new StringContent(VMModel.Submission.SubmissionID.ToString());
+                content.Add(myContent, "classTaskID");
+                content.Add(myUserID, "MemberID");
+                content.Add(comment, "Comment");
+                content.Add(url, "URL");
+                content.Add(SubmissionID, "SubmissionID");
+
+                submission = await WebManager.PostSubmissionAsync(content);
+
+                if (submission == null)
+                {
+                    return;
+                }
+
+                VMModel.Submission = submission;
+                VMModel.UpdateSubmission();
+
+            }
+            catch
+            { }
+        }
+
+        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            if (VMModel.Submission != null)
+            { Launcher.OpenAsync(VMModel.Submission.URL); }
+        }
+
+        private void OnAttchmentTapped(object sender, SelectionChangedEventArgs e)
+        {
+            Model.Attachment attachment = e.CurrentSelection.FirstOrDefault() as Model.Attachment;
+            if (attachment != null)
+            {
+                Launcher.OpenAsync(attachment.URL);
+            }
+        }
+    }
+}

@@ -1,0 +1,275 @@
+using SolsaVex.AppLogic;
+using SolsaVex.Model;
+using SolsaVex.Services.Authontication;
+using Newtonsoft.Json;
+using Plugin.Connectivity;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace SolsaVex.ViewModel
+{
+    /// <summary>
+    /// View model for one class task's details. The task's fields are exposed read-only, and the
+    /// user's submission is fetched separately.
+    /// </summary>
+    public class VMClassTaskDetail  : INotifyPropertyChanged
+    {
+        private bool m_isRefreshing = false;
+        private bool m_ShowProgressBar = false;
+        public bool M_SubmissionPresent = false;
+        public Color m_UserPromtColor;
+        public ClassTask M_ClassTask { get; set; }
+        /// <summary>
+        /// This starts as an empty Submission so the submission getters can be read before the
+        /// first fetch.
+        /// </summary>
+        public Submission Submission { get; set; } = new Submission();
+        public string m_UserPromt = "";
+
+       public int ClassTaskID
+        {
+            get => M_ClassTask.ClassTaskID;
+        }
+        public string Subject
+        {
+            get => M_ClassTask.Subject;
+        }
+        public DateTime Date
+        {
+            get => M_ClassTask.Date;
+        }
+        public string Description
+        {
+            get => M_ClassTask.Description;
+        }
+        public string URL
+        {
+            get => M_ClassTask.URL;
+        }
+        public bool NeedSubmission
+        {
+            get => M_ClassTask.NeedSubmission;
+        }
+        public List<Attachment> Attachments
+        {
+            get => M_ClassTask.Attachments;
+        }
+        public bool IsURLPresent
+        {
+            // A null or empty URL counts as no URL.
+            get => !String.IsNullOrEmpty(M_ClassTask.URL);
+        }
+        public bool IsAttachmentPresent
+        {
+            get => M_ClassTask.Attachments.Count > 0;
+        }
+        public string FileName
+        {
+            get => Submission.FileName;
+        }
+        public DateTime SubmissionDate
+        {
+            get => Submission.Date;
+        }
+        public DateTime SubmissionDeadLine
+        {
+            get => M_ClassTask.SubmissionDeadline;
+        }
+        public bool IsSubmissionDeadLine
+        {
+            // This is true up to and including the deadline instant. EnabledLable is true from
+            // that instant on, so both hold at exactly the deadline.
+            get => DateTime.Now <= M_ClassTask.SubmissionDeadline ? true : false;
+        }
+        public bool EnabledLable
+        {
+            get => DateTime.Now >= M_ClassTask.SubmissionDeadline ? true : false;
+        }
+        public Color Datecolor
+        {
+            // The deadline is shown black while it can still be met and red once it has passed.
+            get => DateTime.Now <= M_ClassTask.SubmissionDeadline ? Color.Black : Color.Red;
+        }
+        public int Mark
+        {
+            get => M_ClassTask.Mark; 
+        }
+        public int ObtainedMark
+        {
+            get => Submission.Mark;
+        }
+        public VMClassTaskDetail(ClassTask classTask)
+        {
+            M_ClassTask = classTask;
+        }
+        /// <summary>
+        /// These getters read Submission, which is replaced without a notification, so their
+        /// changes are raised here by hand.
+        /// </summary>
+        public void UpdateSubmission()
+        {
+            NotifyPropertyChanged("FileName");
+            NotifyPropertyChanged("SubmissionDate");
+            NotifyPropertyChanged("ObtainedMark");
+
+            // SubmissionPresent is only ever set to true here. An empty file name leaves the
+            // earlier value.
+            if (!String.IsNullOrEmpty(FileName))
+                SubmissionPresent = true;
+
+            UpdateUserPromt();
+        }
+        public async Task RefreshDataAsync()
+        {
+            IsRefreshing = true;
+
+            try
+            {
+                // Submission is replaced before UpdateSubmission runs, so the raised notifications
+                // carry the new values.
+                Submission = await WebManager.GetSubmissionAsync(B2CAuthService.CurrentUser.UserIdentifier, M_ClassTask.ClassTaskID,M_ClassTask.ClassRoomID);
+                UpdateSubmission();
+            }
+            catch (Exception)
+            {
+
+            }
+
+            IsRefreshing = false;
+        }
+        public void UpdateUserPromt()
+        {
+            // With no submission the line shows the offline error in red or a wait message.
+            // Otherwise it shows the tap hint.
+            if (Submission == null)
+            { 
+                if (!CrossConnectivity.Current.IsConnected)
+                   ShowMessage(CBResource.SMInternateNotAvailable, true);
+                else
+                   ShowMessage(CBResource.SMClassTaskWillUpdated, false);
+            }
+            else
+            { 
+               ShowMessage(CBResource.SMTapClassTask, false);
+            }
+        }
+        public void ShowMessage(string Message, bool bIsError = false)
+        {
+            UserPromt = Message;
+            if (bIsError)
+                UserPromtColor = Color.Red;
+            else
+                UserPromtColor = Color.Black;
+        }
+        public string UserPromt
+        {
+            get
+            {
+                return m_UserPromt;
+            }
+
+            set
+            {
+                if (m_UserPromt != value)
+                {
+                    m_UserPromt = value;
+                    NotifyPropertyChanged();
+                }
+            }
+        }
+        public Color UserPromtColor
+        {
+            get
+            {
+                return m_UserPromtColor;
+            }
+
+            set
+            {
+                if (m_UserPromtColor != value)
+                {
+                    m_UserPromtColor = value;
+                    NotifyPropertyChanged();
+                }
+            }
+        }
+        public bool IsRefreshing
+        {
+            get
+            {
+                return m_isRefreshing;
+            }
+
+            set
+            {
+                if (m_isRefreshing != value)
+                {
+                    m_isRefreshing = value;
+                    NotifyPropertyChanged();
+                }
+            }
+        }
+  
+      public bool ShowProgressBar
+       {
+            get
+            {
+                return m_ShowProgressBar;
+            }
+
+            set
+            {
+                if (m_ShowProgressBar != value)
+                {
+                    m_ShowProgressBar = value;
+                    NotifyPropertyChanged();
+                }
+            }
+       }
+        public bool SubmissionPresent
+        {
+            get
+            {
+                return M_SubmissionPresent;
+            }
+
+            set
+            {
+                if (M_SubmissionPresent != value)
+                {
+                    M_SubmissionPresent = value;
+                    NotifyPropertyChanged();
+                }
+            }
+        }
+        public event PropertyChangedEventHandler PropertyChanged;
+        void NotifyPropertyChanged([CallerMemberName] string name = "")
+        {
+            if (name != "")
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new PropertyChangedEventArgs(name));
+        }
+        public object m_SelectedContent;
+        /// <summary>
+        /// A set from the view always stores null and raises a change, so the selection never
+        /// sticks.
+        /// </summary>
+        public object SelectedContent
+        {
+            get
+            {
+                return m_SelectedContent;
+            }
+
+            set
+            {
+                m_SelectedContent = null;
+                NotifyPropertyChanged();
+            }
+        }
+    }
+}
