@@ -32,7 +32,7 @@ namespace SolsaVex
             SolsaVex.AppLogic.SettingsManager.IsGuestLogin = false;
             MainPage = new SolsaVex.View.UserLogin(this);
             // Any stored theme other than Dark gives the light theme.
-            ThemeSetting.SetTheme(SettingsManager.CurrentTheam.Equals(Theme.Dark.ToString()) ? Theme.Dark : Theme.Ligth);
+            ThemeSetting.SetTheme(SettingsManager.CurrentTheam.Equals(Theme.Dark.ToString()) ? Theme.Dark : Theme.Light);
             // Started here so the shared link resolves while the user is logging in;
             // OnUserLoginAsync awaits it once.
             m_SharedPageTask = FetchSharedPage();

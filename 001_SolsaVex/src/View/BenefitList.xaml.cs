@@ -5,12 +5,10 @@ using SolsaVex.ViewModel;
 using SolsaVex.Model;
 using SolsaVex.QuavoVo;
 
-using System.CodeDom.Compiler;
 
 namespace SolsaVex.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("View\\Benifits\\BenefitList.xaml")]
     public partial class BenefitList : ContentPage
     { 
         VMBenefit ViewModel = new VMBenefit();

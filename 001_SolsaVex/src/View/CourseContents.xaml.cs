@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using SolsaVex.View.MCQAndExam;
 using SolsaVex.ViewModel;
 using SolsaVex.Model;
@@ -75,7 +76,7 @@ namespace SolsaVex.View
 
                 // Article events carry the course name, while video events carry only the item
                 // name.
-                if (Selection.Type == MediaType.Article)
+                if (Selection.Type == ContentType.Article)
                     AppEvents.Instance.LogSelectContentEvent("Article", m_Course.Name + " : " + Selection.Name);
                 else
                     AppEvents.Instance.LogSelectContentEvent("Video", Selection.Name);
@@ -95,7 +96,7 @@ namespace SolsaVex.View
                 };
                 Navigation.PushAsync(new WebPage(ViewModel));
 
-                if (Selection.Type == MediaType.Article)
+                if (Selection.Type == ContentType.Article)
                     AppEvents.Instance.LogSelectContentEvent("Article", m_Course.Name + " : " + Selection.Name);
                 else
                     AppEvents.Instance.LogSelectContentEvent("Video", Selection.Name);

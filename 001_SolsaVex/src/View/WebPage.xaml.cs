@@ -43,7 +43,7 @@ namespace SolsaVex.View
 
             ResultManager.AddResult(resultRecord);
 
-            if (m_ViewModel.CurrentItemType == ContentType.Tutorial)
+            if (m_ViewModel.CurrentItemType == ContentType.Article)
             {
                 ArticalRecord articalRecord = new ArticalRecord()
                 {
@@ -139,7 +139,7 @@ namespace SolsaVex.View
         {
             if (m_ViewModel.ShowShare)
             {
-                if (m_ViewModel.CurrentItemType == ContentType.Tutorial)
+                if (m_ViewModel.CurrentItemType == ContentType.Article)
                 {
                     string url = await DynamicLinkManager.ShareArticle(m_ViewModel.CurrentItemID);
 

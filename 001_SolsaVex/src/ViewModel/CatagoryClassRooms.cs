@@ -1,4 +1,3 @@
-using SolsaVex.BackEnd;
 using SolsaVex.Model;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -240,7 +240,7 @@ namespace SolsaVex.ViewModel
             if (CanMarkDone ())
             {
                 string sLogMsgOutLine = CBResource.VideoLog;
-                if (CurrentItemType == Model.ContentType.AText)
+                if (CurrentItemType == Model.ContentType.Article)
                 {
                     sLogMsgOutLine = CBResource.ArticleLog;
                 }

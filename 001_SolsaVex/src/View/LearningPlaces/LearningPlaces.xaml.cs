@@ -1,5 +1,4 @@
 using SolsaVex.QuavoVo;
-using SolsaVex.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

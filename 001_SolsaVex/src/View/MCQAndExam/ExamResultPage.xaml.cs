@@ -1,6 +1,5 @@
 using System;
 using SolsaVex.QuavoVo;
-using SolsaVex.Utilities;
 using SolsaVex.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -8,7 +8,6 @@ using SolsaVex.Services;
 using Plugin.Messaging;
 using Xamarin.Essentials;
 using Plugin.StoreReview;
-using SolsaVex.NDSController;
 using SolsaVex.QuavoVo;
 
 namespace SolsaVex.View.UX

@@ -8,6 +8,8 @@ namespace SolsaVex.View.VirtualClassRoom
 {
     public partial class ClassDetails : ContentPage
     {
+        private ActivityIndicator Activity;
+
         private void InitializeComponent()
         {
             var bannerTitle = new Label
@@ -139,8 +141,8 @@ namespace SolsaVex.View.VirtualClassRoom
                 IsGrouped = true,
                 IsTabStop = false,
                 Header = headerTopic,
-                GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate),
-                ItemTemplate = new DataTemplate(LoadItemTemplate)
+                GroupHeaderTemplate = CreateGroupHeaderTemplate(),
+                ItemTemplate = CreateTopicItemTemplate()
             };
             collectionList.SetBinding(ItemsView.ItemsSourceProperty, "CourseTopicList");
 

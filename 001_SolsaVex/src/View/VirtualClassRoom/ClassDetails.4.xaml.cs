@@ -1,5 +1,4 @@
 using SolsaVex.Model;
-using SolsaVex.Service;
 using SolsaVex.ViewModel.VirtualClass;
 using Plugin.Connectivity;
 using System;
