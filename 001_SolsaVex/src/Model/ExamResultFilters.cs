@@ -1,0 +1,7 @@
+namespace SolsaVex.Model
+{
+    public class ExamResultFilters
+    {
+        public string ExamTitle { get; set; } = "";
+    }
+}

@@ -1,0 +1,6 @@
+namespace SolsaVex.Model
+{
+    public class WeatherForecast
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Essentials;
+
+namespace SolsaVex.ViewModel
+{
+    public class VMAbout
+    {
+        public string CurrentVersion => VersionTracking.CurrentVersion;
+    }
+}
