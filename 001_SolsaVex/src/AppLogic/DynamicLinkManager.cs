@@ -13,7 +13,7 @@ namespace SolsaVex.AppLogic
 {
     public class DynamicLinkManager
     {
-        private const string FixedDynamicLink = "https://links.example/";
+        private const string FixedDynamicLink = "https://jobhelper.example/";
         /// <summary>
         /// Returns the part of the incoming link after the fixed prefix, or an empty string when
         /// there is no link with that prefix.

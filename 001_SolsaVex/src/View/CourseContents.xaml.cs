@@ -56,6 +56,10 @@ namespace SolsaVex.View
             {
                 ToolbarItems.Add(new ToolbarItem(CBResource.MockExam50, null, Mock50_Cliecked, ToolbarItemOrder.Secondary));
             }
+            if (await WebManager.GetCountCourseBooksAsync(m_Course.CourseID) > 0)
+            {
+                ToolbarItems.Add(new ToolbarItem(CBResource.TitleBooks, null, Books_Clicked, ToolbarItemOrder.Secondary));
+            }
         }
         void VideoSelectionChanged(System.Object sender, SelectionChangedEventArgs e)
         {
@@ -71,6 +75,7 @@ namespace SolsaVex.View
                     Context = ContextID.TopicContent,
                     ContentList = this.ViewModel.TopicVideoList.ToList(),
                     CurrentIndex = this.ViewModel.TopicVideoList.IndexOf(Selection),
+                    CourseName = m_Course.Name,
                 };
                 Navigation.PushAsync(new WebPage(ViewModel));
 
@@ -93,6 +98,7 @@ namespace SolsaVex.View
                     Context = ContextID.TopicContent,
                     ContentList = this.ViewModel.TopicArticleList.ToList(),
                     CurrentIndex = this.ViewModel.TopicArticleList.IndexOf(Selection),
+                    CourseName = m_Course.Name,
                 };
                 Navigation.PushAsync(new WebPage(ViewModel));
 
@@ -162,6 +168,11 @@ namespace SolsaVex.View
             {
                 Title = m_Course.Name + " Mock Exam"
             });
+        }
+
+        void Books_Clicked()
+        {
+            Navigation.PushAsync(new BookList(m_Course.CourseID) { Title = m_Course.Name + " " + CBResource.TitleBooks });
         }
 
         void Mock50_Cliecked()

@@ -132,14 +132,28 @@ namespace SolsaVex.View
         }
 
         /// <summary>
-        /// Exam results are checked only after article and video, so an exam result shares as an
-        /// exam result only when the item type is neither.
+        /// Exam results are checked first: an exam result has no content list, so its item type
+        /// can't be read.
         /// </summary>
         private async void OnShareClickedAsync(object sender, EventArgs e)
         {
             if (m_ViewModel.ShowShare)
             {
-                if (m_ViewModel.CurrentItemType == ContentType.Article)
+                if (m_ViewModel.Context == ContextID.ExamResult)
+                {
+                    string url = await DynamicLinkManager.ShareExamResult(m_ViewModel.ExamResultID);
+
+                    await Share.RequestAsync(new ShareTextRequest
+                    {
+                        Title = CBResource.SharingExamResultTitle,
+                        Subject = CBResource.SharingExamResultTitle,
+                        Text = CBResource.SharingExamResultMessage,
+                        Uri = url
+                    });
+
+                    AppEvents.Instance.LogShareEvent("ExamResult", m_ViewModel.ExamResultID.ToString());
+                }
+                else if (m_ViewModel.CurrentItemType == ContentType.Article)
                 {
                     string url = await DynamicLinkManager.ShareArticle(m_ViewModel.CurrentItemID);
 
@@ -166,20 +180,6 @@ namespace SolsaVex.View
                     });
 
                     AppEvents.Instance.LogShareEvent("Video", m_ViewModel.CourseName + " : " + m_ViewModel.CurrentItemName);
-                }
-                else if (m_ViewModel.Context == ContextID.ExamResult)
-                {
-                    string url = await DynamicLinkManager.ShareExamResult(m_ViewModel.ExamResultID);
-
-                    await Share.RequestAsync(new ShareTextRequest
-                    {
-                        Title = CBResource.SharingExamResultTitle,
-                        Subject = CBResource.SharingExamResultTitle,
-                        Text = CBResource.SharingExamResultMessage,
-                        Uri = url
-                    });
-
-                    AppEvents.Instance.LogShareEvent("ExamResult", m_ViewModel.ExamResultID.ToString());
                 }
             }
         }

@@ -102,6 +102,7 @@ namespace SolsaVex.ViewModel
                 {
                     m_UserPromt = value;
                     NotifyPropertyChanged("UserPromt");
+                    NotifyPropertyChanged("HeaderIsVisible");
                 }
             }
         }

@@ -129,7 +129,7 @@ namespace SolsaVex.View.Tutors
             // so they must match those resource strings exactly.
             string[] Options = m_Tutor.ApplyOptions;
 
-            if (Options.Count() != 0)
+            if (Options.Count() > 1)
             {
                 Action = await DisplayActionSheet(CBResource.Tutoroptionpromt, CBResource.JobApplicationCancelText, null, Options);
             }

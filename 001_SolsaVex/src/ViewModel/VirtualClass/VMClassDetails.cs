@@ -17,7 +17,7 @@ namespace SolsaVex.ViewModel.VirtualClass
     /// </summary>
     public class VMClassDetails : INotifyPropertyChanged
     {
-        private ClassEnrollmentStatus m_EnrollmentStatus = ClassEnrollmentStatus.NotEnrolled;
+        private ClassEnrollmentStatus m_EnrollmentStatus = ClassEnrollmentStatus.Unknown;
         public ClassRoom ClassRoom
         {
             get;
