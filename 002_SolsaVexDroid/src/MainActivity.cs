@@ -25,8 +25,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SolsaVex.AppLogic;
 using SolsaVex.Services.Authontication;
-using SolsaVex.Services.MealTimes;
 using Firebase.Database;
+
+[assembly: Xamarin.Forms.Dependency(typeof(SolsaVex.Droid.NativeDependency))]
 
 namespace SolsaVex.Droid
 {
