@@ -50,7 +50,10 @@ namespace StandInPhone
         /// </summary>
         public bool ShowBenefit { get; private set; }
 
-        /// <summary>The link the phone was opened with (--link URL), or empty.</summary>
+        /// <summary>
+        /// The deep link the phone was opened with (--link URL), or empty. A shared dynamic link gives
+        /// its link parameter, as FirebaseDynamicLinks hands it to the launcher; any other URL is kept.
+        /// </summary>
         public string Link { get; private set; } = "";
 
         /// <summary>The notification the phone was opened from (--notification PAGE ITEMID), or empty.</summary>
@@ -71,7 +74,7 @@ namespace StandInPhone
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--link" && i + 1 < args.Length)
-                    Link = args[++i];
+                    Link = DeepLink(args[++i]);
                 else if (args[i] == "--notification" && i + 2 < args.Length)
                 {
                     NotificationPage = args[++i];
@@ -111,6 +114,11 @@ namespace StandInPhone
             };
             m_Loop.AfterWork = UpdatePages;
 
+            // Each start is a new app process: ResultManager opens its database again, in this Home.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            (typeof(SolsaVex.AppLogic.ResultManager).GetField("m_Connection", flags).GetValue(null) as IDisposable)?.Dispose();
+            typeof(SolsaVex.AppLogic.ResultManager).GetField("m_bInitialized", flags).SetValue(null, false);
+
             RegisterServices();
             m_Loop.Post(state =>
             {
@@ -120,6 +128,12 @@ namespace StandInPhone
                 App.SendStart();
             }, null);
             return Settle(null);
+        }
+
+        static string DeepLink(string url)
+        {
+            int query = url.IndexOf('?');
+            return (query < 0 ? null : System.Web.HttpUtility.ParseQueryString(url.Substring(query + 1))["link"]) ?? url;
         }
 
         /// <summary>The device's services that the app asks DependencyService for (Services.cs).</summary>
@@ -199,23 +213,33 @@ namespace StandInPhone
                     return m_Screen?.Flyout == null ? (Action)null : () => m_Screen.Flyout.IsPresented = true;
                 case "swipe":
                     var carousel = m_Screen?.Carousel;
-                    if (carousel == null)
+                    var carouselView = m_Screen?.CarouselView;
+                    if (carousel == null && carouselView == null)
                     {
                         error = "nothing to swipe";
                         return null;
                     }
                     int step = rest == "back" ? -1 : 1;
+                    if (carousel == null)
+                    {
+                        int count = carouselView.ItemsSource.Cast<object>().Count(), next = carouselView.Position + step;
+                        return () => carouselView.Position = carouselView.Loop ? (next + count) % count : Math.Max(0, Math.Min(next, count - 1));
+                    }
                     return () => carousel.CurrentPage = carousel.Children[(carousel.Children.IndexOf(carousel.CurrentPage) + step + carousel.Children.Count) % carousel.Children.Count];
                 case "back":
                     return Back;
                 case "sleep":
                     m_Asleep = true;
-                    return App.SendSleep;
+                    return Pause;
                 case "resume":
                     if (!m_Asleep)
                         return null;
                     m_Asleep = false;
-                    return App.SendResume;
+                    return () =>
+                    {
+                        App.SendResume();
+                        m_Shown.ForEach(page => page.SendAppearing());
+                    };
             }
             error = "unknown command: " + verb + " (tap, type, toggle, search, answer, menu, swipe, back, sleep, resume, show, quit)";
             return null;
@@ -272,8 +296,19 @@ namespace StandInPhone
             else
             {
                 m_Asleep = true;
-                App.SendSleep();
+                Pause();
             }
+        }
+
+        /// <summary>
+        /// Leaves the app as FormsAppCompatActivity does: OnPause sends Disappearing to the shown
+        /// pages, OnStop sends Sleep; on the way back Resume comes before Appearing.
+        /// </summary>
+        void Pause()
+        {
+            foreach (var page in Enumerable.Reverse(m_Shown))
+                page.SendDisappearing();
+            App.SendSleep();
         }
 
         /// <summary>Ends the app as when the user leaves it and the system stops it.</summary>

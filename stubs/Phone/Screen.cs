@@ -29,6 +29,9 @@ namespace StandInPhone
 
         public CarouselPage Carousel { get; private set; }
 
+        /// <summary>A carousel view on the screen: it shows the item at its position; swipe moves it.</summary>
+        public CarouselView CarouselView { get; private set; }
+
         public string Text => string.Join(Environment.NewLine, m_Lines);
 
         public Screen(Page page)
@@ -165,12 +168,14 @@ namespace StandInPhone
                     return;
                 case Image image:
                     // The app's own icons (a bare resource name) are left out; pictures from a
-                    // path or an address are shown.
+                    // path or an address are shown, and the check mark of a finished item.
                     string source = SourceText(image.Source);
                     if (taps.Count > 0)
                         Targets.Add((source, tap));
                     if (taps.Count > 0 || source.Contains("/"))
                         Emit(taps.Count > 0 ? "<image: " + source + ">" : "(image: " + source + ")", line);
+                    else if (source.StartsWith("Check."))
+                        Emit("(check mark)", line);
                     return;
                 case SearchBar search:
                     Emit(Input(search, $"search {search.Placeholder}: {search.Text}"), line);
@@ -207,6 +212,9 @@ namespace StandInPhone
                     return;
                 case ListView list:
                     WriteList(list, line);
+                    return;
+                case CarouselView carousel:
+                    WriteCarousel(carousel, line);
                     return;
                 case ItemsView items:
                     WriteItems(items, line);
@@ -341,6 +349,20 @@ namespace StandInPhone
             }
             if (structured != null)
                 WriteTemplated(items, structured.Footer, structured.FooterTemplate, line);
+        }
+
+        void WriteCarousel(CarouselView carousel, List<string> line)
+        {
+            var source = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            if (source.Count == 0 || carousel.ItemTemplate == null)
+            {
+                WriteItems(carousel, line);
+                return;
+            }
+            CarouselView = carousel;
+            int position = Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
+            Emit($"item {position + 1} of {source.Count} (swipe)", line);
+            Write(ItemView(carousel, source[position], carousel.ItemTemplate), line);
         }
 
         void WriteTemplated(ItemsView items, object content, DataTemplate template, List<string> line)

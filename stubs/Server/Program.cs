@@ -56,6 +56,12 @@ api.MapPost("/CBMessaging/UpdateToken", async (HttpContext c) =>
     }
     return Json(c, token);
 });
+// Not called by the app: the tokens a push to the member (?p1 = UserID) would go to.
+api.MapGet("/CBMessaging/Tokens", (HttpContext c) =>
+{
+    lock (db)
+        return Json(c, db.MessagingTokens.Where(x => x.UserID == Query(c, "p1")).ToList());
+});
 
 api.MapPost("/ParentChildInfoes", async (HttpContext c) =>
 {
@@ -299,6 +305,19 @@ api.MapGet("/Submissions/{userId}/{classTaskId:int}/{classRoomId:int}/GetSubmiss
     lock (db)
         return Json(c, db.Submissions.FirstOrDefault(x => x.MemberID == userId && x.ClassTaskID == classTaskId)
             ?? new Submission { ClassTaskID = classTaskId, MemberID = userId });
+});
+// Not called by the app: the teacher marks a submission on the website (?p1 = mark, ?p2 = comment).
+api.MapPost("/Submissions/{id:int}/Mark", (HttpContext c, int id) =>
+{
+    lock (db)
+    {
+        var submission = db.Submissions.FirstOrDefault(x => x.SubmissionID == id);
+        if (submission == null)
+            return Results.NotFound();
+        submission.Mark = QueryInt(c, "p1");
+        submission.Comment = Query(c, "p2");
+        return Json(c, submission);
+    }
 });
 
 app.MapGet("/Files/{**path}", (string path) =>

@@ -624,7 +624,7 @@ namespace SolsaVex.AppLogic
 
             if (data == "")
             {
-                return new ObservableCollection<ClassRoom>();
+                return null;
             }
 
             ObservableCollection<ClassRoom> Benifits = JsonConvert.DeserializeObject<ObservableCollection<ClassRoom>>(data);

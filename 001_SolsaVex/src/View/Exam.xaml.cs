@@ -16,6 +16,7 @@ namespace SolsaVex.View
     public partial class Exam : ContentPage
     {
         VMExam m_Context;
+        bool m_bFinished;
 
         public Exam(VMExam Context)
         {
@@ -24,11 +25,12 @@ namespace SolsaVex.View
             BindingContext = m_Context;
 
             bool bFinishingFast = false;
-            // Runs once per second on the UI thread. Returning true keeps it running. Only the
-            // schedule deadline returns false, so the countdown branch alone never stops this
-            // timer.
+            // Runs once per second on the UI thread. Returning true keeps it running; it stops
+            // once the exam is finished or at the schedule deadline.
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
+                if (m_bFinished)
+                    return false;
                 // RemainingTime loses one second per tick. When it reaches zero, the last question
                 // ends the exam and any other question advances.
                 if (m_Context.IsTimeoutApplicable)
@@ -111,6 +113,9 @@ namespace SolsaVex.View
         }
         private async void UpdateExamResult()
         {
+            if (m_bFinished)
+                return;
+            m_bFinished = true;
             // EndTime must be set before the log text is built, because the log reads it.
             m_Context.EndTime = DateTime.Now;
             string logCopyText = String.Format("Exam Score: {0} / {1}\nSubject: {2}\nStart Time: {3}\nEnd Time: {4}", m_Context.Score, m_Context.m_ExamQuestions.Count(), m_Context.CourseName, m_Context.StartTime.ToString(), m_Context.EndTime.ToString());

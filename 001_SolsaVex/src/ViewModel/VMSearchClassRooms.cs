@@ -46,7 +46,10 @@ namespace SolsaVex.ViewModel
                     AddGroup(Groups, ClassRoomCategories.Result, Found, false);
                 }
 
-                AddGroup(Groups, ClassRoomCategories.RecentlyViewed, ResultManager.GetClassRooms().OrderByDescending(x => x.LastAccessTime), false);
+                if (!SettingsManager.IsGuestLogin)
+                {
+                    AddGroup(Groups, ClassRoomCategories.RecentlyViewed, ResultManager.GetClassRooms().OrderByDescending(x => x.LastAccessTime), false);
+                }
 
                 foreach (CatagoryClassRooms item in await WebManager.GetCatagorywiseClassRooms())
                 {
