@@ -19,13 +19,6 @@ namespace SolsaVex.Tests
     {
         static readonly string NL = Environment.NewLine;
 
-        void SignIn(string name)
-        {
-            Start();
-            Run("tap sign in");
-            Run("answer " + name);
-        }
-
         /// <summary>From the dashboard: "+", the room, Join now.</summary>
         void Join(string room)
         {
@@ -41,7 +34,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void MyClassroomsAreTheMembersRoomsFromTheServerMostRecentlyUsedFirst()
         {
-            SignIn("Mira Das");
+            StartSignedIn("Mira Das");
             Join("Coding for Beginners");
             Run("tap Navigate up");
             Run("tap Navigate up");
@@ -69,7 +62,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void DiscoverShowsCategoriesRecentRoomsSearchResultsAndShowAll()
         {
-            SignIn("Lena Roy");
+            StartSignedIn("Lena Roy");
             Run("tap Add ClassRoom");
             Assert.Contains("## Trending  <Show all>", Screen);
             Assert.Contains("## NewInMarcket  <Show all>", Screen);
@@ -129,7 +122,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void JoiningEnrolsInAnOpenRoomWaitsInAnOrganisationsRoomAndTheStatusIsLookedUpOnOpening()
         {
-            SignIn("Noor Ali");
+            StartSignedIn("Noor Ali");
             Join("Data Science Bootcamp");
             Assert.Contains("tabs: [Details]*", Screen);
             Assert.Contains("Your request to join this classroom is waiting for approval.", Screen);
@@ -170,7 +163,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void MessagesAreGroupedByMonthWithReadMarksLinksAndAttachments()
         {
-            SignIn("Ana Costa");
+            StartSignedIn("Ana Costa");
             Join("Coding for Beginners");
             Assert.Contains("tabs: [Messages]* [Subject] [Details]", Screen);
             Assert.Contains("## " + MonthTitle(DateTime.Today.AddDays(-3)) + NL + "- T  Teacher", Screen);
@@ -193,7 +186,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void AnUploadedSubmissionShowsWithItsDateThenItsMarkAndClosesAtTheDeadline()
         {
-            SignIn("Ben Okoro");
+            StartSignedIn("Ben Okoro");
             Join("Coding for Beginners");
             Run("tap Exercise: binary converter");
             Assert.Contains("Marks : 0/25", Screen);
@@ -225,7 +218,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void SubjectsListTheRoomsCoursesAndOpenTheirContents()
         {
-            SignIn("Omar Shah");
+            StartSignedIn("Omar Shah");
             Join("Physics Foundation");
             Assert.Contains("tabs: [Messages] [Subject]* [Details]", Screen);
             Assert.Contains("- Physics: Motion | Kinematics and Newton's laws of motion.", Screen);
@@ -255,7 +248,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void MyClassroomsSurviveAStartWhileTheServerIsUnreachable()
         {
-            SignIn("Tara Singh");
+            StartSignedIn("Tara Singh");
             Join("Coding for Beginners");
             Phone.Stop();
 

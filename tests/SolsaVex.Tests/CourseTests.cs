@@ -15,21 +15,17 @@ namespace SolsaVex.Tests
 {
     public class CourseTests : PhoneTest
     {
-        static readonly JsonElement[] s_Questions = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")),
-            new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).RootElement.GetProperty("Questions").EnumerateArray().ToArray();
-
         /// <summary>Opens a shared course link and signs in, as a user who follows the link does.</summary>
         void OpenCourse(int courseId)
         {
             Start("--link", "https://jobhelper.example/Course?" + courseId);
-            Run("tap sign in");
-            Run("answer Asha");
+            SignIn("Asha");
         }
 
         string Line(string text) => Screen.Split(Environment.NewLine).First(l => l.Contains(text));
 
         /// <summary>The question on the screen, from the server's seed.</summary>
-        JsonElement Shown() => s_Questions.First(q => Screen.Split(Environment.NewLine).Contains(q.GetProperty("QuestionText").GetString()));
+        JsonElement Shown() => SeedQuestions.First(q => Screen.Split(Environment.NewLine).Contains(q.GetProperty("QuestionText").GetString()));
 
         /// <summary>The field numbers of the options of the shown question that are (or are not) in its key.</summary>
         IEnumerable<string> Options(bool inKey)

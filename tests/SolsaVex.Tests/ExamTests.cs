@@ -19,18 +19,6 @@ namespace SolsaVex.Tests
 {
     public class ExamTests : PhoneTest
     {
-        static readonly JsonElement[] s_Questions = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")),
-            new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).RootElement.GetProperty("Questions").EnumerateArray().ToArray();
-
-        /// <summary>Signs in on the phone's sign-in prompt; returns the member's id.</summary>
-        string SignIn(string name)
-        {
-            Start();
-            Run("tap sign in");
-            Run("answer " + name);
-            return B2CAuthService.CurrentUser.UserIdentifier;
-        }
-
         void OpenExam(int id)
         {
             Run("tap Exams");
@@ -53,7 +41,7 @@ namespace SolsaVex.Tests
         List<string> Options(bool inKey)
         {
             var lines = Screen.Split(Environment.NewLine);
-            var q = s_Questions.First(x => lines.Contains(x.GetProperty("QuestionText").GetString()));
+            var q = SeedQuestions.First(x => lines.Contains(x.GetProperty("QuestionText").GetString()));
             return "ABCD".Where(o => q.GetProperty("IsOption" + o).GetBoolean() == inKey)
                 .Select(o => Regex.Match(Screen, @"\((\d+)\) checkbox: \w+  " + Regex.Escape(q.GetProperty("Option" + o).GetString()) + "\r?$", RegexOptions.Multiline).Groups[1].Value)
                 .ToList();
@@ -88,7 +76,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void J49_APasswordExamIsTakenToItsResultWhichIsKeptAndSent()
         {
-            string id = SignIn("Exam Taker");
+            string id = StartSignedIn("Exam Taker");
             OpenExam(3);
             Assert.Contains("English Grammar\nGrammar Olympiad Qualifier\n8\n", Screen.Replace("\r", ""));
             Assert.Contains("00:20:00\nEnter the password your teacher gave you to start.", Screen.Replace("\r", ""));
@@ -135,7 +123,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void J50_SharingAnExamPutsItsLinkAndTextsOnTheShareSheet()
         {
-            SignIn("Exam Sharer");
+            StartSignedIn("Exam Sharer");
             OpenExam(2);
             Run("tap Share");
             Assert.Contains("share sheet: title \"Share exam\", subject \"SolsaVex exam 2\", text \"Take the exam \"Computer Fundamentals Midterm\" on SolsaVex:\", link //jobhelper-links.example/?link="
@@ -209,7 +197,7 @@ namespace SolsaVex.Tests
         [InlineData(3, "Fail", "Accuracy   30%")]
         public void AnExamIsPassedFromFortyPercent(int correct, string result, string accuracy)
         {
-            string id = SignIn("Pass Mark " + correct);
+            string id = StartSignedIn("Pass Mark " + correct);
             OpenExam(1);
             Run("tap Start");
             for (int i = 1; i <= 10; i++)
@@ -229,7 +217,7 @@ namespace SolsaVex.Tests
         [InlineData(5, "Total Exit Count: 1 | More than five Seconds Exit Count: 1 | Total Exit Time: 00:00:05")]
         public void LeavingTheExamIsAudited(int seconds, string audit)
         {
-            string id = SignIn("Audit " + seconds);
+            string id = StartSignedIn("Audit " + seconds);
             OpenExam(3);
             Run("type 1 grammar2026");
             Run("tap Start");
@@ -250,7 +238,7 @@ namespace SolsaVex.Tests
         [InlineData(6, "This exam is over.", false)]
         public void AScheduledExamStartsOnlyInsideItsWindow(int exam, string status, bool startable)
         {
-            SignIn("Window " + exam);
+            StartSignedIn("Window " + exam);
             OpenExam(exam);
             Assert.Contains(status, Screen);
             Assert.Equal(startable, Screen.Contains("[Start]"));
@@ -275,7 +263,7 @@ namespace SolsaVex.Tests
         [Fact]
         public void TheQuestionTimeoutMovesOnAndTheTimerStopsWithTheExam()
         {
-            SignIn("Timer Test");
+            StartSignedIn("Timer Test");
             Take(new Test { TestID = 4, CourseName = "Speed", QuestionTimeout = TimeSpan.FromSeconds(2), ShowResult = true }, Q("First question", "A"), Q("Second question", "B"));
             Assert.Contains("00:02\nFirst question", Screen.Replace("\r", ""));
             Assert.DoesNotContain("[Skip]", Screen);
@@ -295,7 +283,7 @@ namespace SolsaVex.Tests
         [InlineData(0)]
         public void AScheduledExamWarnsInItsLastFiveMinutesAndFinishesAtItsEnd(int minutesLeft)
         {
-            SignIn("Deadline " + minutesLeft);
+            StartSignedIn("Deadline " + minutesLeft);
             Take(new Test { TestID = 2, ExamType = "Scheduled", ExamDate = DateTime.Today, ExamTime = DateTime.Now, ExamDuration = TimeSpan.FromMinutes(minutesLeft) }, Q("Only question", "A"));
             Thread.Sleep(1200);
             Run("show");

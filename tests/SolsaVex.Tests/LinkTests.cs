@@ -13,12 +13,6 @@ namespace SolsaVex.Tests
     /// <summary>Shared links (J24), notifications (J22), alerts (J23) and a parent's link request (J71).</summary>
     public class LinkTests : PhoneTest
     {
-        void SignIn(string name = "Ana Lee")
-        {
-            Run("tap sign in");
-            Run("answer " + name);
-        }
-
         [Fact]
         public void ALinkSharedFromAJobOpensThatJobAtTheNextStart()
         {

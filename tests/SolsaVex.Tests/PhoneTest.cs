@@ -1,10 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.Json;
 using System.Threading;
+using SolsaVex.Services.Authontication;
 using StandInPhone;
 using Xunit;
 
@@ -19,6 +22,10 @@ namespace SolsaVex.Tests
     /// </summary>
     public abstract class PhoneTest : IDisposable
     {
+        /// <summary>The server stand-in's question banks, as seeded.</summary>
+        protected static readonly JsonElement[] SeedQuestions = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")),
+            new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).RootElement.GetProperty("Questions").EnumerateArray().ToArray();
+
         protected readonly string Home = Directory.CreateTempSubdirectory("solsavex-test-").FullName;
         protected Phone Phone;
         protected string Screen;
@@ -43,6 +50,20 @@ namespace SolsaVex.Tests
         }
 
         protected string Run(string command) => Screen = Phone.Run(command);
+
+        /// <summary>Signs in on the phone's sign-in prompt; returns the member's id.</summary>
+        protected string SignIn(string name = "Ana Lee")
+        {
+            Run("tap sign in");
+            Run("answer " + name);
+            return B2CAuthService.CurrentUser?.UserIdentifier;
+        }
+
+        protected string StartSignedIn(string name)
+        {
+            Start();
+            return SignIn(name);
+        }
 
         public void Dispose()
         {

@@ -84,12 +84,6 @@ namespace SolsaVex.Tests
             Run("tap guest");
         }
 
-        void SignIn(string account)
-        {
-            Run("tap sign in");
-            Run("answer " + account);
-        }
-
         void OpenProfile()
         {
             Run("menu");
