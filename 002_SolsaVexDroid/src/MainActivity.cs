@@ -135,7 +135,7 @@ namespace SolsaVex.Droid
             voiceIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraSpeechInputMinimumLengthMillis, 15000);
             // Only one result is requested, so matches[0] is the only candidate read.
             voiceIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraMaxResults, 1);
-            voiceIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraLanguage, Java.Util.Locale.Default);
+            voiceIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraLanguage, Java.Util.Locale.Default.ToLanguageTag());
             StartActivityForResult(voiceIntent, ID_VOICE);
 
             return m_VoiceCompletion.Task;
@@ -191,16 +191,19 @@ namespace SolsaVex.Droid
         public override void OnMessageReceived(RemoteMessage message)
         {
             base.OnMessageReceived(message);
-            string Title = message.GetNotification().Title;
-            string Detail = message.GetNotification().Body;
+            // A data-only message has no notification part, and then no title or body.
+            string Title = message.GetNotification()?.Title;
+            string Detail = message.GetNotification()?.Body;
             ShowNotificatios(Detail, Title, message.Data);
 
             if (message.Data != null)
             {
+                m_Page = "";
+                m_ItemID = "";
                 try
                 {
-                    // A missing key throws and is swallowed, and the alert then carries whatever
-                    // these fields held before. That is empty on a fresh service instance.
+                    // A missing key throws and is swallowed, and the alert then carries an empty
+                    // page or item.
                     m_Page = message.Data["Page"];
                     m_ItemID = message.Data["ItemID"];
                 }
@@ -234,7 +237,9 @@ namespace SolsaVex.Droid
                 intent.PutExtra(key, data[key]);
             }
 
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, 0);
+            // UpdateCurrent puts this message's extras on the pending intent that an earlier
+            // notification left behind.
+            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent);
             notificationBuilder.SetContentIntent(pendingIntent);
             notificationBuilder.SetLargeIcon(BitmapFactory.DecodeResource(Resources, Resource.Drawable.Notif));
             notificationBuilder.SetContentTitle(Header);
@@ -265,6 +270,11 @@ namespace SolsaVex.Droid
                 // task.Result is a plain Java object and needs JavaCast to reach the interface.
                 IShortDynamicLink result = task.Result.JavaCast<IShortDynamicLink>();
                 Result.SetResult(result.ShortLink.ToString());
+            }
+            else
+            {
+                // A failed request resolves with no link, so the caller shares without one.
+                Result.SetResult(string.Empty);
             }
         }
     }
