@@ -23,10 +23,10 @@ IResult Bare(int value) => Results.Text(value.ToString(), "application/json");
 string Query(HttpContext c, string key) => c.Request.Query[key].ToString();
 int QueryInt(HttpContext c, string key) => int.TryParse(Query(c, key), out int value) ? value : 0;
 
-// The app sends Base64 of JSON unescaped; a '+' in a query value arrives as a space.
+// The app sends Base64 of JSON escaped; in a path value an escaped '/' arrives still escaped.
 T Decode<T>(string base64) where T : class
 {
-    try { return JsonSerializer.Deserialize<T>(Encoding.UTF8.GetString(Convert.FromBase64String(base64.Replace(' ', '+'))), Db.In); }
+    try { return JsonSerializer.Deserialize<T>(Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(base64))), Db.In); }
     catch (Exception) { return null; }
 }
 
@@ -80,7 +80,7 @@ api.MapPost("/ParentChildInfoes", async (HttpContext c) =>
 
 // ---- Jobs ----------------------------------------------------------------------------------------------------------
 api.MapGet("/Job/{id:int}", (HttpContext c, int id) => One(c, db.Jobs.FirstOrDefault(x => x.JobID == id)));
-api.MapGet("/Job/{**filter}", (HttpContext c, string filter) =>
+api.MapGet("/Job/{filter}", (HttpContext c, string filter) =>
 {
     var f = Decode<JobFilters>(filter) ?? new JobFilters();
     return Json(c, db.Jobs.Where(x => LikeAny(x.SkillSetRequired, f.Skill) && NearJob(x.Location, f.Location)
@@ -193,7 +193,7 @@ List<ClassRoom> Category(ClassRoomCategories category) => category switch
     _ => new List<ClassRoom>()   // RecentlyViewed and Result are known only to the phone
 };
 IResult Search(HttpContext c, string text) =>
-    Json(c, db.ClassRooms.Where(x => Like(x.Name, text)).OrderBy(x => x.Name));
+    Json(c, db.ClassRooms.Where(x => Like(x.Name, Uri.UnescapeDataString(text))).OrderBy(x => x.Name));
 // Enrolled for Free and PaidAndAutoManaged rooms, EnrollmentPending for OrganizationManaged ones (awaiting approval).
 IResult Join(string request)
 {
@@ -260,11 +260,6 @@ api.MapGet("/ClassRooms/{id}/{userId}", (string id, string userId) =>
     lock (db)
         return Bare((int)(db.Enrollments.FirstOrDefault(x => x.ClassRoomID.ToString() == id && x.UserID == userId)?.Status ?? ClassEnrollmentStatus.NotEnrolled));
 });
-// A '/' inside the Base64 of a join request (or inside a search text) splits the path into more segments.
-api.MapGet("/ClassRooms/{**rest}", (HttpContext c, string rest) =>
-    rest.EndsWith("/PostClassJoinRequst") ? Join(rest[..^"/PostClassJoinRequst".Length])
-    : rest.EndsWith("/VClasses") ? Search(c, rest[..^"/VClasses".Length])
-    : Results.NotFound());
 
 // ---- Class tasks and submissions ----------------------------------------------------------------------------------
 api.MapGet("/ClassTasks/{classRoomId:int}", (HttpContext c, int classRoomId) =>

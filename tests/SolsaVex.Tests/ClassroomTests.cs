@@ -192,6 +192,12 @@ namespace SolsaVex.Tests
             Assert.Contains("Marks : 0/25", Screen);
             Assert.Contains("11:59 PM" + NL + "[Upload]", Screen);
             string file = Path.Combine(Home, "binary.py");
+
+            // A file that cannot be read (it is not there yet) is reported, not dropped.
+            Run("tap Upload");
+            Run("answer " + file);
+            Assert.Contains("--- dialog ---" + NL + "Sorry" + NL + CBResource.ServerNotReachable, Screen);
+            Run("answer OK");
             File.WriteAllText(file, "print(bin(200), hex(200))\n");
             Run("tap Upload");
             Run("answer " + file);
@@ -311,6 +317,16 @@ namespace SolsaVex.Tests
             Assert.Equal(canUpload, detail.IsSubmissionDeadLine);
             Assert.Equal(showMessage, detail.EnabledLable);
             Assert.Equal(color == "Red" ? Color.Red : Color.Black, detail.Datecolor);
+        }
+
+        [Fact]
+        public void ATaskTheServerHasNoSubmissionForShowsTheWaitMessage()
+        {
+            Start();
+            var detail = new VMClassTaskDetail(new ClassTask { NeedSubmission = true, SubmissionDeadline = DateTime.Now.AddDays(1) }) { Submission = null };
+            detail.UpdateSubmission();
+            Assert.False(detail.SubmissionPresent);
+            Assert.Equal(CBResource.SMClassTaskWillUpdated, detail.UserPromt);
         }
     }
 }

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using SolsaVex.AppLogic;
 using SolsaVex.Model;
 using SolsaVex.ViewModel;
@@ -40,6 +43,11 @@ namespace SolsaVex.Tests
             typeof(VMWebPage).GetProperty("StartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, DateTime.Now.AddMinutes(-minutes));
 
         VMWebPage WebPageShown() => (VMWebPage)((NavigationPage)((FlyoutPage)Phone.App.MainPage).Detail).CurrentPage.BindingContext;
+
+        /// <summary>Makes the practice's request for its next question end this way, as the network or server would.</summary>
+        void NextQuestionComes(Task<Question> request) =>
+            typeof(QBContext).GetField("m_NextQuestionTask", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(((NavigationPage)((FlyoutPage)Phone.App.MainPage).Detail).CurrentPage.BindingContext, request);
 
         [Fact]
         public void ContentsStepThroughItemsAndMarkAViewedOneDone()
@@ -107,14 +115,37 @@ namespace SolsaVex.Tests
             Assert.Contains(ResultManager.GetResults(), r => r.ResultLog.StartsWith("Practice Score: 1 / 2\nSubject: English Grammar"));
         }
 
+        [Theory]
+        [InlineData(false, "Stay tuned!")]
+        [InlineData(true, "No internet connection.")]
+        public void WhenNoNextQuestionComesThePracticeHidesTheOldOneAndSaysWhy(bool requestFails, string prompt)
+        {
+            OpenCourse(3);
+            Run("tap Practice MCQs");
+            string first = Shown().GetProperty("QuestionText").GetString();
+            foreach (string option in Options(true))
+                Run("toggle " + option);
+            Run("tap Check Answer");
+            NextQuestionComes(requestFails ? Task.FromException<Question>(new HttpRequestException("The network dropped.")) : Task.FromResult(new Question()));
+            Run("tap Next");
+            Assert.Contains(prompt, Screen);
+            Assert.DoesNotContain(first, Screen);
+            Assert.DoesNotContain("[Check Answer]", Screen);
+        }
+
         [Fact]
-        public void ReportAMistakeOpensTheQuestionsFeedbackPage()
+        public void ReportAMistakeOpensTheQuestionsFeedbackPageAndTheSessionIsLoggedOnce()
         {
             OpenCourse(3);
             Run("tap Practice MCQs");
             int id = Shown().GetProperty("MCQuestionID").GetInt32();
             Run("tap Report a mistake");
             Assert.Contains($"(web page: {Server.Url}/Home/Feedback/{id})", Screen);
+            // The session's log carries its end time to the second.
+            Thread.Sleep(1100);
+            Run("tap Close");
+            Run("back");
+            Assert.Single(ResultManager.GetResults());
         }
 
         [Fact]
@@ -213,7 +244,20 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task TheScoreCountsEveryQuestionFetchedEvenWithoutQuestions()
+        public async Task AQuestionsImageIsReadWholeEachTimeItIsAskedFor()
+        {
+            var image = (StreamImageSource)new Question { QuestionImage = new byte[] { 1, 2, 3 } }.QuestionImage1;
+            for (int i = 0; i < 2; i++)
+            {
+                using var stream = await image.Stream(CancellationToken.None);
+                var read = new MemoryStream();
+                await stream.CopyToAsync(read);
+                Assert.Equal(3, read.Length);
+            }
+        }
+
+        [Fact]
+        public async Task TheScoreCountsOnlyFetchedQuestionsThatCanBeShown()
         {
             OpenCourse(4);
             Run("tap Practice MCQs");
@@ -224,8 +268,8 @@ namespace SolsaVex.Tests
             practice.NotifyCorrectAttempt(true);
             practice.NotifyCorrectAttempt(false);
             practice.NotifyCorrectAttempt(false);
-            Assert.Equal("Score(1 / 1), Newly Learned(2)", practice.GetScore());
-            Assert.Equal("Score(1 / 1)", practice.GetScore(false));
+            Assert.Equal("Score(1 / 0), Newly Learned(2)", practice.GetScore());
+            Assert.Equal("Score(1 / 0)", practice.GetScore(false));
         }
 
         [Theory]

@@ -24,11 +24,10 @@ namespace SolsaVex.AppLogic
 
             string _DynamicLink = PlatformD.Instance.GetDynamicLink();
 
-            // The prefix test ignores case, but the Replace below is case-sensitive, so a link
-            // whose prefix differs only in case keeps the prefix in the shared context.
+            // The prefix test ignores case, and the prefix is cut off by its length, whatever its case.
             if (_DynamicLink.ToUpper().StartsWith(FixedDynamicLink.ToUpper()))
             {
-                _SharedContext = _DynamicLink.ToString().Replace(FixedDynamicLink, string.Empty).Trim();
+                _SharedContext = _DynamicLink.ToString().Substring(FixedDynamicLink.Length).Trim();
             }
 
             return _SharedContext;

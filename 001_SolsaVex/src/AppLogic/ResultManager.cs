@@ -223,9 +223,9 @@ namespace SolsaVex.AppLogic
             }
             try
             {
-                // Clears every row of FavoriteJob_Record in one statement and returns true even
+                // Clears every saved job (the Job table) in one statement and returns true even
                 // when no row was removed.
-                m_Connection.Execute($@"DELETE FROM FavoriteJob_Record");
+                m_Connection.Execute($@"DELETE FROM Job");
             }
             catch (Exception ex)
             {

@@ -195,7 +195,7 @@ namespace SolsaVex.AppLogic
                 // The name is lower-cased and then title-cased with en-US rules, so "JOHN smith"
                 // is stored as "John Smith". A null value throws at ToLower.
                 TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-                SetSettingValue(Prop_UserName, String.Format($"{myTI.ToTitleCase(value.ToLower())}"));
+                SetSettingValue(Prop_UserName, myTI.ToTitleCase(value.ToLower()));
             }
         }
         public static string UserEducation

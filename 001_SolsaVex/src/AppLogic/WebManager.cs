@@ -109,15 +109,13 @@ namespace SolsaVex.AppLogic
 
         /// <summary>
         /// The filter object is serialized to JSON, then encoded as standard Base64 and placed in
-        /// the URL path. Standard Base64 can contain '/', '+' and '='. A '/' adds a path segment
-        /// and changes the route, while '+' and '=' may be altered unless the server decodes them
-        /// to match. For example, the UTF-8 bytes of {"a":1} encode to eyJhIjoxfQ==, which ends in
-        /// '='.
+        /// the URL path, escaped, since standard Base64 can contain '/', '+' and '='. For example,
+        /// the UTF-8 bytes of {"a":1} encode to eyJhIjoxfQ==, which is sent as eyJhIjoxfQ%3D%3D.
         /// </summary>
         public async static Task<ObservableCollection<Job>> GetJobsAsync(JobFilters Filter)
         {
             string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             // This uses the same "/Job/{x}" route as GetJobAsync. The server must tell a Base64
             // filter apart from a numeric JobID by its content.
             string URL = string.Format("{0}/Job/{1}", BaseURL, text);
@@ -149,13 +147,12 @@ namespace SolsaVex.AppLogic
         }
 
         /// <summary>
-        /// The Base64 text is sent as a query value without URL escaping. Any '+' in it may be read
-        /// as a space by the server.
+        /// The Base64 text is sent as an escaped query value, so a '+' in it is not read as a space.
         /// </summary>
         public async static Task<ObservableCollection<Collage>> GetCollegesAsync(CollageFilters Filter)
         {
             string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/Collage?p1={1}", BaseURL, text);
             string data = await CallRestAsync(URL);
 
@@ -187,7 +184,7 @@ namespace SolsaVex.AppLogic
         public async static Task<ObservableCollection<ExamResult>> GetExamResultsAsync(ExamResultFilters Filter)
         {
             string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/ExamResults?p1={1}", BaseURL, text);
             string data = await CallRestAsync(URL);
 
@@ -219,7 +216,7 @@ namespace SolsaVex.AppLogic
         public async static Task<ObservableCollection<Tutor>> GetTutoresAsync(TutorFilters Filter)
         {
             string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/Tutor?p1={1}", BaseURL, text);
             string data = await CallRestAsync(URL);
 
@@ -266,7 +263,7 @@ namespace SolsaVex.AppLogic
         public async static Task<ObservableCollection<Institute>> GetInstitutesAsync(InstituteFilters Filter)
         {
             string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/Institute?p1={1}", BaseURL, text);
             string data = await CallRestAsync(URL);
 
@@ -302,7 +299,7 @@ namespace SolsaVex.AppLogic
         public async static void PostTestResult(TestResult Result)
         {
             string data1 = JsonConvert.SerializeObject(Result);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/TestResult?p1={1}", BaseURL, text);
             await CallRestAsync(URL);
         }
@@ -314,7 +311,7 @@ namespace SolsaVex.AppLogic
         public async static void UploadRatings(CollageRatingInfo Rating)
         {
             string data1 = JsonConvert.SerializeObject(Rating);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/CollageRating?p1={1}", BaseURL, text);
             await CallRestAsync(URL);
         }
@@ -322,7 +319,7 @@ namespace SolsaVex.AppLogic
         public async static void UploadRatings(InstituteRatingInfo Rating)
         {
             string data1 = JsonConvert.SerializeObject(Rating);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/InstituteRating?p1={1}", BaseURL, text);
             await CallRestAsync(URL);
         }
@@ -330,7 +327,7 @@ namespace SolsaVex.AppLogic
         public async static void UploadRatings(TutorRatingInfo Rating)
         {
             string data1 = JsonConvert.SerializeObject(Rating);
-            string text = Convert.ToBase64String(Encoding.UTF8.GetBytes(data1));
+            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
             string URL = string.Format("{0}/TutorRating?p1={1}", BaseURL, text);
             await CallRestAsync(URL);
 
@@ -489,9 +486,8 @@ namespace SolsaVex.AppLogic
         }
 
         /// <summary>
-        /// Every failure path returns "", never null: no network, a thrown request, or an
-        /// unreadable body. The HTTP status code is not checked, so an error body is returned just
-        /// like a success body. Callers treat "" as "nothing came back" and substitute an empty
+        /// Every failure path returns "", never null: no network, a thrown request, an error status
+        /// or an unreadable body. Callers treat "" as "nothing came back" and substitute an empty
         /// default object.
         /// </summary>
         public async static Task<string> CallRestAsync(string URLString, bool bUseAuthorization = false)
@@ -504,15 +500,16 @@ namespace SolsaVex.AppLogic
             {
                 try
                 {
-                    // A new HttpClient is created on each call and is never disposed.
-                    HttpClient Client = new HttpClient();
+                    // A new HttpClient is created on each call and disposed with its response.
+                    using HttpClient Client = new HttpClient();
 
                     if (bUseAuthorization)
                         Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", B2CAuthService.CurrentUser.AccessToken);
 
-                    HttpResponseMessage Response = await Client.GetAsync(URLString);
+                    using HttpResponseMessage Response = await Client.GetAsync(URLString);
 
-                    JSONResponse = await Response.Content.ReadAsStringAsync();
+                    if (Response.IsSuccessStatusCode)
+                        JSONResponse = await Response.Content.ReadAsStringAsync();
                 }
                 catch { }
             }
@@ -520,7 +517,7 @@ namespace SolsaVex.AppLogic
         }
         /// <summary>
         /// Returns "" when the device is offline, when the request throws, or when the status is
-        /// not a success code. The response body is returned only for 2xx responses, unlike
+        /// not a success code. The response body is returned only for 2xx responses, as in
         /// CallRestAsync.
         /// </summary>
         public async static Task<string> CallPostAsync(MultipartFormDataContent content, string URLString)
@@ -530,9 +527,9 @@ namespace SolsaVex.AppLogic
             {
                 try
                 {
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
 
-                    var response = await client.PostAsync(URLString, content);
+                    using var response = await client.PostAsync(URLString, content);
                     if (response.IsSuccessStatusCode)
                     {
                         // The call blocks on .Result inside an async method. This is only reached
@@ -592,12 +589,12 @@ namespace SolsaVex.AppLogic
         }
 
         /// <summary>
-        /// Search is put into the path without escaping. Characters such as '/', '?' or '#' in it
-        /// change which route is hit.
+        /// Search is put into the path escaped, so characters such as '/', '?' or '#' in it stay
+        /// part of the search text.
         /// </summary>
         public async static Task<ObservableCollection<ClassRoom>> SearchClassRoomsAsync(string Search)
         {
-            string URL = string.Format("{0}/ClassRooms/{1}/VClasses", BaseURL, Search);
+            string URL = string.Format("{0}/ClassRooms/{1}/VClasses", BaseURL, Uri.EscapeDataString(Search));
 
 
             string data = await CallRestAsync(URL);
@@ -640,13 +637,13 @@ namespace SolsaVex.AppLogic
 
         /// <summary>
         /// This is a GET, even though the name reads as a post. The request is Base64 in the path,
-        /// with the same '/' concern as GetJobsAsync. An empty reply maps to NotEnrolled here,
+        /// escaped as in GetJobsAsync. An empty reply maps to NotEnrolled here,
         /// whereas GetClassEnrollmentStatusAsync maps it to Unknown.
         /// </summary>
         public async static Task<ClassEnrollmentStatus> PostClassRequestSendingAsync(ClassJoinRequst joinRequest)
         {
             string serializedRequest = JsonConvert.SerializeObject(joinRequest);
-            string encodedData = Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRequest));
+            string encodedData = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRequest)));
             string URL = string.Format("{0}/ClassRooms/{1}/PostClassJoinRequst", BaseURL, encodedData);
             string data = await CallRestAsync(URL);
 

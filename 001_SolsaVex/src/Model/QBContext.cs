@@ -46,16 +46,27 @@ namespace SolsaVex.Model
         public async void UpdateQuestion()
         {
             ShowMessage(CBResource.QuestionText);
-            m_CurrentQuestion = await GetQuestionAsync();
+            try
+            {
+                m_CurrentQuestion = await GetQuestionAsync();
+            }
+            catch (Exception)
+            {
+                // A failed request leaves no question to show, as when the device is offline.
+                IsQuestionAvailable = false;
+                ShowMessage(CBResource.SMIernatenotavailable);
+                return;
+            }
             // Connectivity is checked after the await, so an offline result still replaces
-            // m_CurrentQuestion, but nothing is announced and IsQuestionAvailable keeps its
-            // previous value.
+            // m_CurrentQuestion; the question area is hidden whenever no question is shown.
             if (!NetworkInterface.GetIsNetworkAvailable())
             {
+                IsQuestionAvailable = false;
                 ShowMessage(CBResource.SMIernatenotavailable);
             }
             else if (m_CurrentQuestion.MCQuestionID == 0)
             {
+                IsQuestionAvailable = false;
                 ShowMessage(CBResource.SMMCQStayTuned);
             }
             else
@@ -331,8 +342,8 @@ namespace SolsaVex.Model
 
         /// <summary>
         /// The pending task is taken before GetRandomQuestion overwrites it, so each call returns
-        /// the question requested by the previous call. The count rises only when a task existed
-        /// and its await did not throw, even if the result has ID 0.
+        /// the question requested by the previous call. The count rises only when a task existed,
+        /// its await did not throw and the result is a question to show (ID not 0).
         /// </summary>
         public async Task<Question> GetQuestionAsync()
         {
@@ -342,7 +353,10 @@ namespace SolsaVex.Model
             if(QuestionTask != null)
             {
                 NextQuestion = await QuestionTask;
-                m_iQuestionsShown++;
+                if (NextQuestion.MCQuestionID != 0)
+                {
+                    m_iQuestionsShown++;
+                }
             }
             return NextQuestion;
         }

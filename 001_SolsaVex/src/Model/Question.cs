@@ -26,6 +26,8 @@ namespace SolsaVex.Model
 
         private Option[] m_Options;
 
+        static readonly Random m_Random = new Random();
+
         public int MCQuestionID { get; set; }
 
         public int CourseTopicID { get; set; }
@@ -155,9 +157,9 @@ namespace SolsaVex.Model
         /// </summary>
         public void ChangeOption()
         {
-            // A new Random is made on every call; calls made very close together may draw the same
-            // index.
-            int randIndex = new Random().Next(m_Options.Length);
+            // One Random is shared by all calls, so calls made very close together still draw
+            // independent indexes.
+            int randIndex = m_Random.Next(m_Options.Length);
             Option tempOption = m_Options[0];
             m_Options[0] = m_Options[randIndex];
             m_Options[randIndex] = tempOption;
@@ -174,10 +176,9 @@ namespace SolsaVex.Model
                 if (QuestionImage != null)
                 {
 
-                    // The stream is created once and returned by the factory on every request, so
-                    // a second read starts from where the first one ended.
-                    var stream = new System.IO.MemoryStream(QuestionImage);
-                    return ImageSource.FromStream(() => stream);
+                    // The factory makes a new stream on every request, so each read starts at
+                    // the first byte.
+                    return ImageSource.FromStream(() => new System.IO.MemoryStream(QuestionImage));
                 }
                 return "";
             }

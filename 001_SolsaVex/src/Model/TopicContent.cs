@@ -45,6 +45,7 @@ namespace SolsaVex.Model
                     }
                     catch(Exception)
                     { 
+                        m_ThumbNail = ThumbNail;
                     }
                 }
                 

@@ -40,9 +40,9 @@ namespace SolsaVex.View
             if (File == null)
                 return;
 
-            bool IsDocx = File.FileName.Contains(".docx");
-            bool IsWord = File.FileName.Contains(".doc");
-            bool IsPdf = File.FileName.Contains(".pdf");
+            bool IsDocx = File.FileName.EndsWith(".docx");
+            bool IsWord = File.FileName.EndsWith(".doc");
+            bool IsPdf = File.FileName.EndsWith(".pdf");
 
             if (!(IsDocx || IsWord || IsPdf))
             {

@@ -12,6 +12,7 @@ namespace SolsaVex.View
     {
         Model.QBContext m_ViewModel = null;
         int m_iAttemptCounter = 0;
+        ResultRecord m_ResultRecord = null;
         //***************************************************************************
         //  constuctor
         //***************************************************************************
@@ -108,8 +109,15 @@ namespace SolsaVex.View
 
         protected override void OnDisappearing()
         {
+            // The page also hides under the feedback page and when the app leaves the screen, so
+            // the record saved at an earlier hide is replaced: one record per practice session.
+            if (m_ResultRecord != null)
+            {
+                ResultManager.DeleteResult(m_ResultRecord);
+            }
             string sResultLog = m_ViewModel.GetResultLog();
-            ResultManager.AddResult(new ResultRecord() { ResultLog = sResultLog });
+            m_ResultRecord = new ResultRecord() { ResultLog = sResultLog };
+            ResultManager.AddResult(m_ResultRecord);
             base.OnDisappearing();
         }   //  OnDisappearing
     }//  class

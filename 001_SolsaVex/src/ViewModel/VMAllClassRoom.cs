@@ -60,6 +60,7 @@ namespace SolsaVex.ViewModel
             }
             catch (Exception )
             {
+                ShowMessage(CBResource.ServerNotReachable, true);
             }
             IsRefreshing = false;
         }
@@ -76,6 +77,10 @@ namespace SolsaVex.ViewModel
                 {
                     ShowMessage(CBResource.SMClassRoomWillUpdated);
                 }
+            }
+            else
+            {
+                ShowMessage("");
             }
         }
 

@@ -69,11 +69,11 @@ namespace SolsaVex.ViewModel
         }
         public string FileName
         {
-            get => Submission.FileName;
+            get => Submission?.FileName;
         }
         public DateTime SubmissionDate
         {
-            get => Submission.Date;
+            get => Submission?.Date ?? default;
         }
         public DateTime SubmissionDeadLine
         {
@@ -100,7 +100,7 @@ namespace SolsaVex.ViewModel
         }
         public int ObtainedMark
         {
-            get => Submission.Mark;
+            get => Submission?.Mark ?? 0;
         }
         public VMClassTaskDetail(ClassTask classTask)
         {
@@ -136,7 +136,7 @@ namespace SolsaVex.ViewModel
             }
             catch (Exception)
             {
-
+                ShowMessage(CBResource.ServerNotReachable, true);
             }
 
             IsRefreshing = false;

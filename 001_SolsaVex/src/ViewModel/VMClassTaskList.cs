@@ -85,7 +85,7 @@ namespace SolsaVex.ViewModel
             }
             catch (Exception)
             {
-
+                ShowMessage(CBResource.ServerNotReachable, true);
             }
 
             // The refresh indicator is turned off whether or not the fetch succeeded.

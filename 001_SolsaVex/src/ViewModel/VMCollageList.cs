@@ -57,8 +57,7 @@ namespace SolsaVex.ViewModel
         }
         public void UpdateUserPromt()
         {
-            // Only an empty list sets the line. With colleges present, whatever message was shown
-            // before stays.
+            // An empty list sets the line; with colleges present it is cleared.
             if(CollageList.Count==0)
             { 
                 if (!CrossConnectivity.Current.IsConnected)
@@ -66,6 +65,8 @@ namespace SolsaVex.ViewModel
                 else
                     ShowMessage(CBResource.ShowMassageStayTuned, false);
             }
+            else
+                ShowMessage("");
 
         }
         public void ShowMessage(string Message,bool bIsError=false)

@@ -54,8 +54,8 @@ namespace SolsaVex.ViewModel
         }
 
         /// <summary>
-        /// Only an empty list sets a message, and it is red either way. When courses exist, the
-        /// previous prompt is left unchanged.
+        /// An empty list sets a message, and it is red either way. When courses exist, the prompt
+        /// is cleared.
         /// </summary>
         public void UpdateUserPromt()
         {
@@ -70,6 +70,10 @@ namespace SolsaVex.ViewModel
                 {
                     ShowMessage(CBResource.CourceNotAvailable, true);
                 }
+            }
+            else
+            {
+                ShowMessage("");
             }
         }
 
@@ -89,7 +93,7 @@ namespace SolsaVex.ViewModel
 
         /// <summary>
         /// ClassRoomId 0 loads the full course list, and any other value loads that classroom's
-        /// courses. A failed fetch keeps the previous lists.
+        /// courses. A failed fetch keeps the previous lists and updates the prompt for them.
         /// </summary>
         public async Task RefreshListAsync()
         {
@@ -110,7 +114,7 @@ namespace SolsaVex.ViewModel
             }
             catch (Exception)
             {
-                
+                UpdateUserPromt();
             }
             IsRefreshing = false;
         }

@@ -341,6 +341,8 @@ namespace SolsaVex.ViewModel
         {
             get 
             {
+                if (m_ExamQuestions.Count == 0)
+                    return false;
                 if (m_ExamQuestions[CurrentIndex].QuestionImage != null)
                 {
                     return true;

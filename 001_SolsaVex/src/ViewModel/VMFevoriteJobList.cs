@@ -114,15 +114,11 @@ namespace SolsaVex.ViewModel
         public ICommand RefreshCommand => new Command(RefreshList);
 
         /// <summary>
-        /// Removes every saved job one by one through DeleteFavoriteJobAt, the statement that names
-        /// the table the jobs are stored in, then reads the list back.
+        /// Removes every saved job, then reads the list back.
         /// </summary>
         public ICommand DeleteAllCommand => new Command(() =>
         {
-            foreach (Job job in SavedJobList)
-            {
-                ResultManager.DeleteFavoriteJobAt(job.JobID);
-            }
+            ResultManager.DeleteFavoriteJob();
             RefreshList();
         });
     }

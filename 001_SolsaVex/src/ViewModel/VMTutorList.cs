@@ -44,8 +44,8 @@ namespace SolsaVex.ViewModel
             UpdateUserPromt ();
         }
         /// <summary>
-        /// If the fetch throws, the exception is caught and ignored and the list keeps its previous
-        /// items. IsRefreshing is reset either way, so the refresh indicator always stops.
+        /// If the fetch throws, the list keeps its previous items and the prompt tells of the
+        /// failure. IsRefreshing is reset either way, so the refresh indicator always stops.
         /// </summary>
         public async System.Threading.Tasks.Task RefreshListAsync()
         {
@@ -58,6 +58,7 @@ namespace SolsaVex.ViewModel
             }
             catch (Exception)
             {
+                ShowMessage (CBResource.ServerNotReachable, true);
             }
             IsRefreshing = false;
         }

@@ -36,7 +36,7 @@ namespace SolsaVex.ViewModel
         }
         /// <summary>
         /// Started from the constructor without being awaited. Points stays 0 until the call
-        /// completes, then raises its own change notice.
+        /// completes, then raises its own change notice and IsUserpointsVisible's.
         /// </summary>
         async void InitializePoints()
         {
@@ -55,6 +55,7 @@ namespace SolsaVex.ViewModel
                 {
                     m_Points = value;
                     NotifyPropertyChanged("Points");
+                    NotifyPropertyChanged("IsUserpointsVisible");
                 }
             }
         }

@@ -83,9 +83,9 @@ namespace SolsaVex.View.VirtualClassRoom
                 content.Add(new StreamContent(file.GetStream()), "File", file.FileName);
                 var myContent = new StringContent(VMModel.ClassTaskID.ToString());
                 var myUserID = new StringContent(B2CAuthService.CurrentUser.UserIdentifier);
-                var comment = new StringContent(VMModel.Submission.Comment == null ? "" : VMModel.Submission.Comment);
-                var url = new StringContent(VMModel.Submission.URL == null ? "" : VMModel.Submission.URL);
-                var SubmissionID = new StringContent(VMModel.Submission.SubmissionID.ToString());
+                var comment = new StringContent(VMModel.Submission?.Comment == null ? "" : VMModel.Submission.Comment);
+                var url = new StringContent(VMModel.Submission?.URL == null ? "" : VMModel.Submission.URL);
+                var SubmissionID = new StringContent((VMModel.Submission?.SubmissionID ?? 0).ToString());
                 content.Add(myContent, "classTaskID");
                 content.Add(myUserID, "MemberID");
                 content.Add(comment, "Comment");
@@ -104,7 +104,14 @@ namespace SolsaVex.View.VirtualClassRoom
 
             }
             catch
-            { }
+            {
+                await DisplayAlert(CBResource.DANoContactsAlert, CBResource.ServerNotReachable, CBResource.TextOK);
+            }
+            finally
+            {
+                // Disposing the form also disposes the picked file's stream in it.
+                content?.Dispose();
+            }
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)

@@ -165,12 +165,11 @@ namespace SolsaVex.ViewModel.VirtualClass
         }
 
         /// <summary>
-        /// Not awaited by its caller. It fetches topics one course at a time, in course order, and
-        /// adds a group per course. Counts are sums over the course's topics, e.g. topics with 2
-        /// and 3 videos give VideoCount 5. Errors thrown here are outside RefreshListAsync's try
-        /// block.
+        /// Awaited by RefreshListAsync, so its errors reach RefreshListAsync's catch. It fetches
+        /// topics one course at a time, in course order, and adds a group per course. Counts are
+        /// sums over the course's topics, e.g. topics with 2 and 3 videos give VideoCount 5.
         /// </summary>
-        public async void UpdateTopicList()
+        public async Task UpdateTopicList()
         {
             CourseTopicList.Clear ();
             foreach(Course course in CourseListAll)
@@ -187,8 +186,9 @@ namespace SolsaVex.ViewModel.VirtualClass
         }
         /// <summary>
         /// The header collapses before loading; UpdateUserPromt expands it again if no topics
-        /// arrive. IsRefreshing turns false once the course list arrives, before the topic requests
-        /// finish.
+        /// arrive. IsRefreshing turns false once the topic requests finish. A failed request
+        /// clears the topics and shows the error with the header, so the topics can be opened
+        /// again to retry.
         /// </summary>
         public async System.Threading.Tasks.Task RefreshListAsync()
         {
@@ -197,10 +197,14 @@ namespace SolsaVex.ViewModel.VirtualClass
             {
                 ExpandHeader = false;
                 CourseListAll = await WebManager.GetClassCoursesAsync(ClassRoom.ClassRoomID);
-                UpdateTopicList();
+                await UpdateTopicList();
             }
             catch (Exception)
             {
+                CourseTopicList.Clear();
+                ShowMessage(CBResource.ServerNotReachable, true);
+                UpdateCoveredTopics = true;
+                ExpandHeader = true;
             }
             IsRefreshing = false;
         }
