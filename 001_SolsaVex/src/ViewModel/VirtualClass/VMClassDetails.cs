@@ -201,10 +201,11 @@ namespace SolsaVex.ViewModel.VirtualClass
             }
             catch (Exception)
             {
+                // An empty list lets UpdateUserPromt reopen the header for a retry; the error then
+                // replaces its message.
                 CourseTopicList.Clear();
+                UpdateUserPromt();
                 ShowMessage(CBResource.ServerNotReachable, true);
-                UpdateCoveredTopics = true;
-                ExpandHeader = true;
             }
             IsRefreshing = false;
         }
