@@ -51,12 +51,11 @@ namespace SolsaVex.Droid
         public static readonly string CHANNEL_ID = "UserEngagement";
 
         /// <summary>
-        /// This must match the case label in OnActivityResult, which compares against the literal
-        /// 9002.
+        /// The speech request's code; OnActivityResult picks out its result by it.
         /// </summary>
-        readonly int ID_VOICE = 9002;
+        const int ID_VOICE = 9002;
         /// <summary>
-        /// Each GetViceText call replaces this source, so only the latest request's task is
+        /// Each GetVoiceText call replaces this source, so only the latest request's task is
         /// completed.
         /// </summary>
         TaskCompletionSource<string> m_VoiceCompletion;
@@ -121,7 +120,7 @@ namespace SolsaVex.Droid
             notificationManager.CreateNotificationChannel(channel);
         }
 
-        public Task<string> GetViceText()
+        public Task<string> GetVoiceText()
         {
             m_VoiceCompletion = new TaskCompletionSource<string>();
 
@@ -149,7 +148,7 @@ namespace SolsaVex.Droid
 
             switch (requestCode)
             {
-                case 9002:
+                case ID_VOICE:
                     {
                         string voicetext = "";
                         // A cancelled request or an empty match list completes the task with an
@@ -290,7 +289,7 @@ namespace SolsaVex.Droid
 
         public Task<string> StartSpeechToText()
         {
-            return MainActivity.Instance.GetViceText();
+            return MainActivity.Instance.GetVoiceText();
         }
 
         /// <summary>
@@ -328,7 +327,7 @@ namespace SolsaVex.Droid
         /// </summary>
         Task<string> CreateDYLinkHelper(string LinkURL, int MinimumVersion = 61)
         {
-            var DynamicLink = FirebaseDynamicLinks.Instance
+            var LongLink = FirebaseDynamicLinks.Instance
                 .CreateDynamicLink()
                 .SetLink(Android.Net.Uri.Parse(LinkURL))
                 .SetDomainUriPrefix("//jobhelper-links.example")
@@ -342,7 +341,7 @@ namespace SolsaVex.Droid
             // resolves the task.
             FirebaseDynamicLinks.Instance
                 .CreateDynamicLink()
-                .SetLongLink(DynamicLink.Uri)
+                .SetLongLink(LongLink.Uri)
                 .BuildShortDynamicLink()
                 .AddOnCompleteListener(sdlComp);
 
@@ -375,9 +374,9 @@ namespace SolsaVex.Droid
             return FirebaseRemoteConfig.Instance.GetBoolean("ShowBanefit");
         }
 
-        public void ShowTostMessage(string massage)
+        public void ShowTostMessage(string message)
         {
-            Android.Widget.Toast.MakeText(Application.Context, massage, Android.Widget.ToastLength.Long).Show();
+            Android.Widget.Toast.MakeText(Application.Context, message, Android.Widget.ToastLength.Long).Show();
         }
 
         public Task<int> GetUserPoints()
