@@ -14,7 +14,7 @@ using Xunit;
 
 namespace SolsaVex.Tests
 {
-    /// <summary>Virtual classrooms (J54-J61). Each test signs in its own member, as the server keeps joins while it runs.</summary>
+    /// <summary>Virtual classrooms. Each test signs in its own member, as the server keeps joins while it runs.</summary>
     public class ClassroomTests : PhoneTest
     {
         static readonly string NL = Environment.NewLine;

@@ -56,7 +56,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J48_TheExamListIsSearchedByIdOrNameAndAGuestIsAskedToSignIn()
+        public void TheExamListIsSearchedByIdOrNameAndAGuestIsAskedToSignIn()
         {
             Start();
             Run("tap guest");
@@ -74,7 +74,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J49_APasswordExamIsTakenToItsResultWhichIsKeptAndSent()
+        public void APasswordExamIsTakenToItsResultWhichIsKeptAndSent()
         {
             string id = StartSignedIn("Exam Taker");
             OpenExam(3);
@@ -121,7 +121,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J50_SharingAnExamPutsItsLinkAndTextsOnTheShareSheet()
+        public void SharingAnExamPutsItsLinkAndTextsOnTheShareSheet()
         {
             StartSignedIn("Exam Sharer");
             OpenExam(2);
@@ -132,7 +132,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J51_PublishedResultsAreFilteredByTitleClearedAndOpened()
+        public void PublishedResultsAreFilteredByTitleClearedAndOpened()
         {
             Start();
             Run("tap guest");
@@ -150,7 +150,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J52_SharingAResultFromItsPagePutsTheResultLinkOnTheShareSheet()
+        public void SharingAResultFromItsPagePutsTheResultLinkOnTheShareSheet()
         {
             Start();
             Run("tap guest");
@@ -164,7 +164,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J53_HistoryListsTheResultsNewestFirstAndDeletesOneAfterTheConfirm()
+        public void HistoryListsTheResultsNewestFirstAndDeletesOneAfterTheConfirm()
         {
             Start();
             ResultManager.AddResult(new ResultRecord { ResultLog = "Practice Score: 3 / 5\nSubject: English Grammar" });

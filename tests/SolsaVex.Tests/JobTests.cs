@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SolsaVex.Tests
 {
-    /// <summary>Jobs J25-J32: recommended and filtered jobs, details, saving, applying, sharing, posting.</summary>
+    /// <summary>Recommended and filtered jobs, details, saving, applying, sharing, posting.</summary>
     public class JobTests : PhoneTest
     {
         static readonly string[] s_AllJobs =

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SolsaVex.Tests
 {
-    /// <summary>Shared links (J24), notifications (J22), alerts (J23) and a parent's link request (J71).</summary>
+    /// <summary>Shared links, notifications, alerts and a parent's link request.</summary>
     public class LinkTests : PhoneTest
     {
         [Fact]

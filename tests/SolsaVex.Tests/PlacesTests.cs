@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SolsaVex.Tests
 {
-    /// <summary>Learning places (J33-J47): colleges, institutes and tutors, pages 1-3 of the carousel.</summary>
+    /// <summary>Learning places: colleges, institutes and tutors, pages 1-3 of the carousel.</summary>
     public class PlacesTests : PhoneTest
     {
         static int Page(string kind) => kind == "Collage" ? 0 : kind == "Institute" ? 1 : 2;
@@ -31,7 +31,6 @@ namespace SolsaVex.Tests
         static JsonElement FromServer(string kind, int id) =>
             JsonDocument.Parse(new HttpClient().GetStringAsync($"{Server.Url}/api/{kind}?p2={id}").Result).RootElement;
 
-        // J33, J38, J43
         [Theory]
         [InlineData("Collage", "2 Pune", "Deccan Institute of Technology", "Riverside Medical College")]
         [InlineData("Institute", "3 Python", "CodeCraft Training Institute", "Lingua Language School")]
@@ -52,7 +51,6 @@ namespace SolsaVex.Tests
             Assert.Contains("- " + other, Screen);
         }
 
-        // J34, J39, J44
         [Theory]
         [InlineData("Collage", "Deccan Institute of Technology", "Shivajinagar, Pune", "+91 20 5550 4100", "https://www.dit.example")]
         [InlineData("Institute", "BrightPath Coaching Centre", "Kothrud, Pune", "+91 20 5550 5100", "https://www.brightpath.example")]
@@ -91,7 +89,7 @@ namespace SolsaVex.Tests
             Run("tap Submit");
         }
 
-        // J35, J40, J45: the seed's fourth place of each kind has no ratings and is rated only here.
+        // The seed's fourth place of each kind has no ratings and is rated only here.
         [Theory]
         [InlineData("Collage", "Riverside Medical College")]
         [InlineData("Institute", "Aptitude Plus Academy")]
@@ -121,7 +119,6 @@ namespace SolsaVex.Tests
             Assert.EndsWith("★  ★  ★  ★  ★ | Total ratings:  1", Card(Screen, name).TrimEnd());
         }
 
-        // J36, J41, J46
         [Theory]
         [InlineData("Collage", "Garden City College of Science", "college", 3)]
         [InlineData("Institute", "Lingua Language School", "institute", 3)]
@@ -135,7 +132,6 @@ namespace SolsaVex.Tests
             Assert.Contains($"link=https%3A%2F%2Fjobhelper.example%2F{kind}%3F{id}&", Screen);
         }
 
-        // J37, J42, J47
         [Theory]
         [InlineData("Collage", "Add College")]
         [InlineData("Institute", "Add Institute")]

@@ -70,7 +70,7 @@ namespace SolsaVex.Tests
             Assert.Contains("Dark Mode  (1) switch: on", Screen);
         }
 
-        // ---- issue 5: sign-in, session and app-wide jobs ----
+        // ---- sign-in, session and app-wide jobs ----
 
         static readonly HttpClient s_Http = new HttpClient();
         static PropertyInfo Prop(string name) => typeof(App).Assembly.GetType("SolsaVex.AppLogic.SettingsManager").GetProperty(name);
@@ -104,7 +104,7 @@ namespace SolsaVex.Tests
         [InlineData("ANA lee", null, "Welcome Ana Lee")]
         [InlineData("forgot", "bo RAY", "Welcome Bo Ray")]
         [InlineData("cancel", null, null)]
-        public void J01_SignInOpensTheAppAndTheNameIsWelcomedNextTime(string answer, string resetAnswer, string welcome)
+        public void SignInOpensTheAppAndTheNameIsWelcomedNextTime(string answer, string resetAnswer, string welcome)
         {
             B2CAuthService.CurrentUser = null;
             Start();
@@ -124,7 +124,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J02_J05_ASignedInAccountIsResumedAtEachStartUntilLogOff()
+        public void ASignedInAccountIsResumedAtEachStartUntilLogOff()
         {
             Start();
             SignIn("Eve Park");
@@ -139,7 +139,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J03_AGuestSendsNoTokenAndIsNotRemembered()
+        public void AGuestSendsNoTokenAndIsNotRemembered()
         {
             StartAsGuest();
             Assert.Equal("", Get("MessagingToken"));
@@ -147,7 +147,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J04_PrivacyPolicyOpensTheServersPage()
+        public void PrivacyPolicyOpensTheServersPage()
         {
             Start();
             Run("tap privacy");
@@ -159,7 +159,7 @@ namespace SolsaVex.Tests
         [InlineData("no, send", "e-mail: to feedback@solsavex.example", "True 3 True")]
         [InlineData("don't ask", null, "False 3 False")]
         [InlineData("remind", null, "True 0 False")]
-        public void J08_EachFeedbackAnswerFromTheMenuDoesItsPart(string answer, string device, string settings)
+        public void EachFeedbackAnswerFromTheMenuDoesItsPart(string answer, string device, string settings)
         {
             StartAsGuest();
             Set("LoginCount", 3);
@@ -172,7 +172,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J08_TheDashboardAsksAtTheFifthSignInUntilNeverAsked()
+        public void TheDashboardAsksAtTheFifthSignInUntilNeverAsked()
         {
             Start();
             for (int login = 1; login <= 5; login++)
@@ -227,7 +227,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J09_ShareHandsTheReferralLinkToTheShareSheet()
+        public void ShareHandsTheReferralLinkToTheShareSheet()
         {
             StartAsGuest();
             Run("tap share");
@@ -236,7 +236,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J10_SleepLogsTheMinutesSinceTheStartOrTheLastResume()
+        public void SleepLogsTheMinutesSinceTheStartOrTheLastResume()
         {
             StartAsGuest();
             Thread.Sleep(1500);
@@ -251,7 +251,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J11_TheServerWarningShowsWhileItIsDownOnly()
+        public void TheServerWarningShowsWhileItIsDownOnly()
         {
             // WebManager reads the server address once per process, so this phone runs as a program against a closed port.
             var port = new TcpListener(IPAddress.Loopback, 0);
@@ -274,7 +274,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J12_TheBenefitBannerOpensItsPageAndStaysHiddenOnceDismissed()
+        public void TheBenefitBannerOpensItsPageAndStaysHiddenOnceDismissed()
         {
             WithBenefitSwitch(() => Start());
             Run("tap guest");
@@ -301,7 +301,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J13_BenefitsListsEveryOfferNewestFirstWithTheSwitchOff()
+        public void BenefitsListsEveryOfferNewestFirstWithTheSwitchOff()
         {
             StartAsGuest();
             Run("menu");
@@ -312,7 +312,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J14_AboutShowsTheVersionAndKnowMoreOpensThePartnerForm()
+        public void AboutShowsTheVersionAndKnowMoreOpensThePartnerForm()
         {
             StartAsGuest();
             Run("menu");
@@ -323,7 +323,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J15_TheProfileShowsItsDefaultsAndThePickedPhoto()
+        public void TheProfileShowsItsDefaultsAndThePickedPhoto()
         {
             string photo = Path.Combine(Home, "me.png");
             File.WriteAllText(photo, "png");
@@ -338,7 +338,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J16_EditedProfileFieldsAreStoredAndShown()
+        public void EditedProfileFieldsAreStoredAndShown()
         {
             StartAsGuest();
             OpenProfile();
@@ -353,7 +353,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J17_OnlyAPdfOrWordFileIsStoredAsTheResume()
+        public void OnlyAPdfOrWordFileIsStoredAsTheResume()
         {
             File.WriteAllText(Path.Combine(Home, "notes.txt"), "notes");
             File.WriteAllText(Path.Combine(Home, "cv.pdf"), "%PDF-1.4 cv");
@@ -371,7 +371,7 @@ namespace SolsaVex.Tests
         }
 
         [Fact]
-        public void J20_AfterASignInTheMessagingTokenReachesTheServerOnce()
+        public void AfterASignInTheMessagingTokenReachesTheServerOnce()
         {
             Start();
             SignIn("Session Token Member");
