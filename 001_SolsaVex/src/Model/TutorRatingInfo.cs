@@ -14,16 +14,4 @@ namespace SolsaVex.Model
 
         public int NewRating { get; set; }
     }
-
-    /// <summary>
-    /// Empty strings by default, so an unset filter is sent as blank and never as null.
-    /// </summary>
-    public class TutorFilters
-    {
-        public string Name { get; set; } = "";
-
-        public string Location { get; set; } = "";
-
-        public string Subject { get; set; } = "";
-    }
 }
