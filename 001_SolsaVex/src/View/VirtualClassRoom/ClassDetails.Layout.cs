@@ -282,7 +282,7 @@ namespace SolsaVex.View.VirtualClassRoom
         private static string Translate(string key)
         {
             // ProvideValue gets a null service provider.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }
