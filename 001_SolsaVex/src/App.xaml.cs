@@ -15,7 +15,7 @@ namespace SolsaVex
     public partial class App : Xamarin.Forms.Application, IAppManager
     {
         private Task<Page> m_SharedPageTask;
-        DateTime onStart;
+        DateTime m_SessionStartTime;
 
         public App()
         {
@@ -52,19 +52,19 @@ namespace SolsaVex
 
         protected override void OnStart()
         {
-            onStart = DateTime.Now;
+            m_SessionStartTime = DateTime.Now;
         }
 
         protected override void OnSleep()
         {
             // Measured from the last OnStart or OnResume; 90 seconds logs 1.5.
-            var duration = DateTime.Now - onStart;
+            var duration = DateTime.Now - m_SessionStartTime;
             AppEvents.Instance.LogUserEngagementEvent(duration.TotalMinutes);
         }
 
         protected override void OnResume()
         {
-            onStart = DateTime.Now;
+            m_SessionStartTime = DateTime.Now;
         }
 
         private async void SendMessagingTokenToServer()

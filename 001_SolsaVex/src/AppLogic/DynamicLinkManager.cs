@@ -27,7 +27,7 @@ namespace SolsaVex.AppLogic
             // The prefix test ignores case, and the prefix is cut off by its length, whatever its case.
             if (_DynamicLink.ToUpper().StartsWith(FixedDynamicLink.ToUpper()))
             {
-                _SharedContext = _DynamicLink.ToString().Substring(FixedDynamicLink.Length).Trim();
+                _SharedContext = _DynamicLink.Substring(FixedDynamicLink.Length).Trim();
             }
 
             return _SharedContext;

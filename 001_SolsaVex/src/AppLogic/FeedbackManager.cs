@@ -9,7 +9,7 @@ namespace SolsaVex.AppLogic
         /// exactly 5.
         /// </summary>
         private const int MaxLoginsBeforeFeedback = 5;
-        private const int MaxMothsBeforeFeedback = 2;
+        private const int MaxMonthsBeforeFeedback = 2;
 
         /// <summary>
         /// Feedback is due only when asking is still allowed, the login count has reached the
@@ -51,7 +51,7 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public static void NotifySubmitFeedBack()
         {
-            SettingsManager.NextFeebackDate = DateTime.Now.AddMonths(MaxMothsBeforeFeedback);
+            SettingsManager.NextFeebackDate = DateTime.Now.AddMonths(MaxMonthsBeforeFeedback);
         }
 
         /// <summary>

@@ -40,8 +40,8 @@ namespace SolsaVex.AppLogic
         {
             // The database file lives in the platform application folder; every table below shares
             // this one connection.
-            string Paths = Path.Combine(PlatformD.Instance.GetApplicationPath(), "SolsaVex.sqlite");
-            m_Connection = new SQLite.SQLiteConnection(Paths, true);
+            string DatabasePath = Path.Combine(PlatformD.Instance.GetApplicationPath(), "SolsaVex.sqlite");
+            m_Connection = new SQLite.SQLiteConnection(DatabasePath, true);
             // CreateTable only creates a missing table or adds missing columns, so running this on
             // every start keeps existing rows.
             m_Connection.CreateTable<ResultRecord>();
@@ -439,7 +439,7 @@ namespace SolsaVex.AppLogic
             return retAlerts;
         }
 
-        public static void MarkClassRoomAccessed(ClassRoom Param)
+        public static void MarkClassRoomAccessed(ClassRoom AccessedClassRoom)
         {
             if (!m_bInitialized)
             {
@@ -447,13 +447,13 @@ namespace SolsaVex.AppLogic
             }
             // The access time is set on the caller's object before saving, so the caller sees the
             // new time even when the save fails.
-            Param.LastAccessTime = DateTime.Now;
+            AccessedClassRoom.LastAccessTime = DateTime.Now;
             ClassRoom ExistingClassRoom = null;
             try
             {
                 // Get throws when no row has this id; the exception is swallowed and leaves
                 // ExistingClassRoom null, which selects Insert.
-                ExistingClassRoom = m_Connection.Get<ClassRoom>(Param.ClassRoomID);
+                ExistingClassRoom = m_Connection.Get<ClassRoom>(AccessedClassRoom.ClassRoomID);
             }
             catch (Exception ex)
             {
@@ -462,11 +462,11 @@ namespace SolsaVex.AppLogic
             {
                 if (ExistingClassRoom != null)
                 {
-                    m_Connection.Update(Param);
+                    m_Connection.Update(AccessedClassRoom);
                 }
                 else
                 {
-                    m_Connection.Insert(Param);
+                    m_Connection.Insert(AccessedClassRoom);
                 }
             }
             catch (Exception ex)

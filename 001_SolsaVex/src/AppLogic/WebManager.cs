@@ -114,11 +114,11 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static Task<ObservableCollection<Job>> GetJobsAsync(JobFilters Filter)
         {
-            string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
+            string serializedFilter = JsonConvert.SerializeObject(Filter);
+            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
             // This uses the same "/Job/{x}" route as GetJobAsync. The server must tell a Base64
             // filter apart from a numeric JobID by its content.
-            string URL = string.Format("{0}/Job/{1}", BaseURL, text);
+            string URL = string.Format("{0}/Job/{1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
             if (data == "")
@@ -151,9 +151,9 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static Task<ObservableCollection<Collage>> GetCollegesAsync(CollageFilters Filter)
         {
-            string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/Collage?p1={1}", BaseURL, text);
+            string serializedFilter = JsonConvert.SerializeObject(Filter);
+            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string URL = string.Format("{0}/Collage?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
             if (data == "")
@@ -183,9 +183,9 @@ namespace SolsaVex.AppLogic
 
         public async static Task<ObservableCollection<ExamResult>> GetExamResultsAsync(ExamResultFilters Filter)
         {
-            string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/ExamResults?p1={1}", BaseURL, text);
+            string serializedFilter = JsonConvert.SerializeObject(Filter);
+            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string URL = string.Format("{0}/ExamResults?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
             if (data == "")
@@ -215,9 +215,9 @@ namespace SolsaVex.AppLogic
 
         public async static Task<ObservableCollection<Tutor>> GetTutoresAsync(TutorFilters Filter)
         {
-            string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/Tutor?p1={1}", BaseURL, text);
+            string serializedFilter = JsonConvert.SerializeObject(Filter);
+            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string URL = string.Format("{0}/Tutor?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
             if (data == "")
@@ -262,9 +262,9 @@ namespace SolsaVex.AppLogic
 
         public async static Task<ObservableCollection<Institute>> GetInstitutesAsync(InstituteFilters Filter)
         {
-            string data1 = JsonConvert.SerializeObject(Filter);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/Institute?p1={1}", BaseURL, text);
+            string serializedFilter = JsonConvert.SerializeObject(Filter);
+            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string URL = string.Format("{0}/Institute?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
             if (data == "")
@@ -298,9 +298,9 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static void PostTestResult(TestResult Result)
         {
-            string data1 = JsonConvert.SerializeObject(Result);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/TestResult?p1={1}", BaseURL, text);
+            string serializedResult = JsonConvert.SerializeObject(Result);
+            string encodedResult = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedResult)));
+            string URL = string.Format("{0}/TestResult?p1={1}", BaseURL, encodedResult);
             await CallRestAsync(URL);
         }
 
@@ -310,25 +310,25 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static void UploadRatings(CollageRatingInfo Rating)
         {
-            string data1 = JsonConvert.SerializeObject(Rating);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/CollageRating?p1={1}", BaseURL, text);
+            string serializedRating = JsonConvert.SerializeObject(Rating);
+            string encodedRating = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRating)));
+            string URL = string.Format("{0}/CollageRating?p1={1}", BaseURL, encodedRating);
             await CallRestAsync(URL);
         }
 
         public async static void UploadRatings(InstituteRatingInfo Rating)
         {
-            string data1 = JsonConvert.SerializeObject(Rating);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/InstituteRating?p1={1}", BaseURL, text);
+            string serializedRating = JsonConvert.SerializeObject(Rating);
+            string encodedRating = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRating)));
+            string URL = string.Format("{0}/InstituteRating?p1={1}", BaseURL, encodedRating);
             await CallRestAsync(URL);
         }
 
         public async static void UploadRatings(TutorRatingInfo Rating)
         {
-            string data1 = JsonConvert.SerializeObject(Rating);
-            string text = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(data1)));
-            string URL = string.Format("{0}/TutorRating?p1={1}", BaseURL, text);
+            string serializedRating = JsonConvert.SerializeObject(Rating);
+            string encodedRating = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRating)));
+            string URL = string.Format("{0}/TutorRating?p1={1}", BaseURL, encodedRating);
             await CallRestAsync(URL);
 
         }
@@ -624,13 +624,13 @@ namespace SolsaVex.AppLogic
                 return null;
             }
 
-            ObservableCollection<ClassRoom> Benifits = JsonConvert.DeserializeObject<ObservableCollection<ClassRoom>>(data);
-            if (Benifits.Count == 0)
+            ObservableCollection<ClassRoom> ClassRooms = JsonConvert.DeserializeObject<ObservableCollection<ClassRoom>>(data);
+            if (ClassRooms.Count == 0)
             {
                 return new ObservableCollection<ClassRoom>();
             }
 
-            return Benifits;
+            return ClassRooms;
 
         }
 
@@ -771,9 +771,9 @@ namespace SolsaVex.AppLogic
             return JsonConvert.DeserializeObject<Submission>(data);
         }
 
-        internal async static Task<ObservableCollection<CourseTopic>> GetCourseContentAsync(int m_CourseID)
+        internal async static Task<ObservableCollection<CourseTopic>> GetCourseContentAsync(int CourseID)
         {
-            string URL = string.Format("{0}/TopicContents/{1}/CourseTopicContents", BaseURL, m_CourseID);
+            string URL = string.Format("{0}/TopicContents/{1}/CourseTopicContents", BaseURL, CourseID);
             string data = await CallRestAsync(URL);
 
             if (data == "")
@@ -844,10 +844,8 @@ namespace SolsaVex.AppLogic
         {
             string URLString = string.Format("{0}/ParentChildInfoes", BaseURL);
             MultipartFormDataContent Form = new MultipartFormDataContent();
-            var PCID = new StringContent(ParentB2CID);
-            var CCID = new StringContent(ChildB2CID);
-            Form.Add(PCID, "ParentB2CID");
-            Form.Add(CCID, "ChildB2CID");
+            Form.Add(new StringContent(ParentB2CID), "ParentB2CID");
+            Form.Add(new StringContent(ChildB2CID), "ChildB2CID");
             string data = await CallPostAsync(Form, URLString);
             if (data == "")
             {

@@ -24,7 +24,7 @@ namespace SolsaVex.Model
                 if(m_ThumbNail==null)
                 {
                     //To Show default Thumbnail incase of error loading image for certain video
-                    string ThumbNail = "https://content.example/images/AppImages/DefaultVideoThumbnail.png";
+                    string ThumbNailURL = "https://content.example/images/AppImages/DefaultVideoThumbnail.png";
                     try
                     {
                         if (Type == ContentType.Video)
@@ -33,19 +33,19 @@ namespace SolsaVex.Model
                             string strYoutubeThumbNail = ConvertToYouTubeThumbnailUrl(URL);
                             if (!String.IsNullOrEmpty(strYoutubeThumbNail))
                             {
-                                ThumbNail = strYoutubeThumbNail;
+                                ThumbNailURL = strYoutubeThumbNail;
                             }
                         }
                         else if (Type == ContentType.Article)
                         {
-                            ThumbNail = "https://content.example/images/AppImages/Article.png";
+                            ThumbNailURL = "https://content.example/images/AppImages/Article.png";
                         }
 
-                        m_ThumbNail = ThumbNail;
+                        m_ThumbNail = ThumbNailURL;
                     }
                     catch(Exception)
                     { 
-                        m_ThumbNail = ThumbNail;
+                        m_ThumbNail = ThumbNailURL;
                     }
                 }
                 
