@@ -287,7 +287,7 @@ namespace SolsaVex.Tests
             Start();
             DateTime thisMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             var list = new VMClassTaskList(2);
-            list.UpdateClassRoomList();
+            list.UpdateClassTaskList();
             Assert.Empty(list.ClassTaskList);
             Assert.Equal(CBResource.SMClassTaskWillUpdated, list.UserPromt);
 
@@ -299,7 +299,7 @@ namespace SolsaVex.Tests
                 new ClassTask { ClassTaskID = 4, Date = thisMonth.AddMonths(-2) },
                 new ClassTask { ClassTaskID = 5, Date = thisMonth.AddMonths(-1).AddDays(5) }
             });
-            list.UpdateClassRoomList();
+            list.UpdateClassTaskList();
 
             Assert.Equal(new[] { "This Month", thisMonth.AddMonths(-1).ToString("MMMM"), thisMonth.AddMonths(-2).ToString("MMMM") },
                 list.ClassTaskList.Select(x => x.GroupTitle));

@@ -14,7 +14,7 @@ namespace SolsaVex.ViewModel
 {
     public class VMAllClassRoom : INotifyPropertyChanged
     {
-        public ClassRoomCategories classroomcategorie { get; set; }
+        public ClassRoomCategories ClassRoomCategory { get; set; }
         public bool HeaderIsVisible
         {
             get => UserPromt != "";
@@ -28,9 +28,9 @@ namespace SolsaVex.ViewModel
         public string m_UserPromt = "";
         private bool m_isRefreshing;
 
-        public VMAllClassRoom(ClassRoomCategories m_Categorie)
+        public VMAllClassRoom(ClassRoomCategories InputCategory)
         {
-            classroomcategorie = m_Categorie;
+            ClassRoomCategory = InputCategory;
         }
 
         public void UpdateClassRoomList()
@@ -42,9 +42,9 @@ namespace SolsaVex.ViewModel
             }
 
             ClassRoomList.Clear();
-            foreach (var m_item in result)
+            foreach (var item in result)
             {
-                ClassRoomList.Add(m_item);
+                ClassRoomList.Add(item);
             }
             UpdateUserPromt();
         }
@@ -55,7 +55,7 @@ namespace SolsaVex.ViewModel
 
             try
             {
-                ClassRoomListALL = await WebManager.GetTypeRelatedClassRoomS(classroomcategorie);
+                ClassRoomListALL = await WebManager.GetTypeRelatedClassRoomS(ClassRoomCategory);
                 UpdateClassRoomList();
             }
             catch (Exception )

@@ -32,8 +32,8 @@ namespace SolsaVex.ViewModel
             // The shown collection is cleared and refilled, not replaced, so a view bound to it
             // keeps the same instance and gets its change notifications.
             BenifitList.Clear();
-            foreach (Benifit N1 in BenifitListAll)
-                BenifitList.Add(N1);
+            foreach (Benifit benifit in BenifitListAll)
+                BenifitList.Add(benifit);
             UpdateUserPromt();
         }
         /// <summary>

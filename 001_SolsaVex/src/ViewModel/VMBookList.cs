@@ -34,13 +34,13 @@ namespace SolsaVex.ViewModel
 
 
 
-       void UpdateArticalList()
+       void UpdateBookList()
         {
             // Refilling the existing collection keeps a bound view attached to the same instance,
             // so it sees each change.
             BookList.Clear();
-            foreach (Book N1 in BookListAll)
-                BookList.Add(N1);
+            foreach (Book book in BookListAll)
+                BookList.Add(book);
             UpdateUserPromt();
         }
         /// <summary>
@@ -54,7 +54,7 @@ namespace SolsaVex.ViewModel
             try
             {
                 BookListAll = await WebManager.GetBooksAsync(CourseID);
-                UpdateArticalList();
+                UpdateBookList();
             }
             catch (Exception)
             {

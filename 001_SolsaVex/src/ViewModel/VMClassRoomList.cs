@@ -39,8 +39,8 @@ namespace SolsaVex.ViewModel
 
             ClassRoomList.Clear();
             // The most recently accessed classrooms are listed first.
-            foreach (ClassRoom N1 in SearchList.OrderByDescending(x => x.LastAccessTime))
-                ClassRoomList.Add(N1);
+            foreach (ClassRoom classRoom in SearchList.OrderByDescending(x => x.LastAccessTime))
+                ClassRoomList.Add(classRoom);
 
             // This is raised under the method's name, not a property name, so only a listener that
             // watches for that name reacts.
@@ -85,14 +85,14 @@ namespace SolsaVex.ViewModel
 
                 try
                 {
-                   ObservableCollection<ClassRoom> ClassRoomList = await WebManager.GetClassRoomsAsync(B2CAuthService.CurrentUser.UserIdentifier);
+                   ObservableCollection<ClassRoom> ServerClassRooms = await WebManager.GetClassRoomsAsync(B2CAuthService.CurrentUser.UserIdentifier);
                    // A null result leaves the sync flag unset, so the next refresh tries the
                    // server again.
-                   if(ClassRoomList !=null)
+                   if(ServerClassRooms !=null)
                    { 
                       // Server data is written to the database and then read back, so the shown
                       // list always comes from the database.
-                      ResultManager.SyncClassRoomsToDB(ClassRoomList);
+                      ResultManager.SyncClassRoomsToDB(ServerClassRooms);
                       ClassRoomListALL = ResultManager.GetClassRooms();
                       m_bSynckedDBWithServer = true;
                    }

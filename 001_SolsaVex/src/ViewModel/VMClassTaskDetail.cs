@@ -20,9 +20,9 @@ namespace SolsaVex.ViewModel
     {
         private bool m_isRefreshing = false;
         private bool m_ShowProgressBar = false;
-        public bool M_SubmissionPresent = false;
+        public bool m_SubmissionPresent = false;
         public Color m_UserPromtColor;
-        public ClassTask M_ClassTask { get; set; }
+        public ClassTask m_ClassTask { get; set; }
         /// <summary>
         /// This starts as an empty Submission so the submission getters can be read before the
         /// first fetch.
@@ -32,40 +32,40 @@ namespace SolsaVex.ViewModel
 
        public int ClassTaskID
         {
-            get => M_ClassTask.ClassTaskID;
+            get => m_ClassTask.ClassTaskID;
         }
         public string Subject
         {
-            get => M_ClassTask.Subject;
+            get => m_ClassTask.Subject;
         }
         public DateTime Date
         {
-            get => M_ClassTask.Date;
+            get => m_ClassTask.Date;
         }
         public string Description
         {
-            get => M_ClassTask.Description;
+            get => m_ClassTask.Description;
         }
         public string URL
         {
-            get => M_ClassTask.URL;
+            get => m_ClassTask.URL;
         }
         public bool NeedSubmission
         {
-            get => M_ClassTask.NeedSubmission;
+            get => m_ClassTask.NeedSubmission;
         }
         public List<Attachment> Attachments
         {
-            get => M_ClassTask.Attachments;
+            get => m_ClassTask.Attachments;
         }
         public bool IsURLPresent
         {
             // A null or empty URL counts as no URL.
-            get => !String.IsNullOrEmpty(M_ClassTask.URL);
+            get => !String.IsNullOrEmpty(m_ClassTask.URL);
         }
         public bool IsAttachmentPresent
         {
-            get => M_ClassTask.Attachments.Count > 0;
+            get => m_ClassTask.Attachments.Count > 0;
         }
         public string FileName
         {
@@ -77,26 +77,26 @@ namespace SolsaVex.ViewModel
         }
         public DateTime SubmissionDeadLine
         {
-            get => M_ClassTask.SubmissionDeadline;
+            get => m_ClassTask.SubmissionDeadline;
         }
         public bool IsSubmissionDeadLine
         {
             // This is true up to and including the deadline instant. EnabledLable is true from
             // that instant on, so both hold at exactly the deadline.
-            get => DateTime.Now <= M_ClassTask.SubmissionDeadline ? true : false;
+            get => DateTime.Now <= m_ClassTask.SubmissionDeadline ? true : false;
         }
         public bool EnabledLable
         {
-            get => DateTime.Now >= M_ClassTask.SubmissionDeadline ? true : false;
+            get => DateTime.Now >= m_ClassTask.SubmissionDeadline ? true : false;
         }
         public Color Datecolor
         {
             // The deadline is shown black while it can still be met and red once it has passed.
-            get => DateTime.Now <= M_ClassTask.SubmissionDeadline ? Color.Black : Color.Red;
+            get => DateTime.Now <= m_ClassTask.SubmissionDeadline ? Color.Black : Color.Red;
         }
         public int Mark
         {
-            get => M_ClassTask.Mark; 
+            get => m_ClassTask.Mark; 
         }
         public int ObtainedMark
         {
@@ -104,7 +104,7 @@ namespace SolsaVex.ViewModel
         }
         public VMClassTaskDetail(ClassTask classTask)
         {
-            M_ClassTask = classTask;
+            m_ClassTask = classTask;
         }
         /// <summary>
         /// These getters read Submission, which is replaced without a notification, so their
@@ -131,7 +131,7 @@ namespace SolsaVex.ViewModel
             {
                 // Submission is replaced before UpdateSubmission runs, so the raised notifications
                 // carry the new values.
-                Submission = await WebManager.GetSubmissionAsync(B2CAuthService.CurrentUser.UserIdentifier, M_ClassTask.ClassTaskID,M_ClassTask.ClassRoomID);
+                Submission = await WebManager.GetSubmissionAsync(B2CAuthService.CurrentUser.UserIdentifier, m_ClassTask.ClassTaskID,m_ClassTask.ClassRoomID);
                 UpdateSubmission();
             }
             catch (Exception)
@@ -234,14 +234,14 @@ namespace SolsaVex.ViewModel
         {
             get
             {
-                return M_SubmissionPresent;
+                return m_SubmissionPresent;
             }
 
             set
             {
-                if (M_SubmissionPresent != value)
+                if (m_SubmissionPresent != value)
                 {
-                    M_SubmissionPresent = value;
+                    m_SubmissionPresent = value;
                     NotifyPropertyChanged();
                 }
             }

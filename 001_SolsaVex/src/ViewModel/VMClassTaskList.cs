@@ -38,33 +38,33 @@ namespace SolsaVex.ViewModel
         public Color m_UserPromtColor;
 
 
-        public VMClassTaskList(int I_ClassRoomID)
+        public VMClassTaskList(int InputClassRoomID)
         {
-            ClassRoomID = I_ClassRoomID;
+            ClassRoomID = InputClassRoomID;
 
         }
 
-        public void UpdateClassRoomList()
+        public void UpdateClassTaskList()
         {       
             ClassTaskList.Clear();
             // Grouping uses the month number alone, so tasks from March 2023 and March 2024 share
             // one group. Groups follow the order in which each month first appears in the fetched
             // list.
-            var sorted = from s in ClassTaskListALL
+            var monthGroups = from s in ClassTaskListALL
                          group s by s.Date.Month
                          into grp
                          select grp.ToList();
 
-            foreach (var N1 in sorted.ToList())
+            foreach (var monthTasks in monthGroups.ToList())
             {
                 // Every group has at least one task, so FirstOrDefault returns a task here. The
                 // title is the full month name in the current culture, for example "March".
-                string GroupTitle = N1.FirstOrDefault().Date.ToString("MMMM");
+                string GroupTitle = monthTasks.FirstOrDefault().Date.ToString("MMMM");
                 // Only the month is compared, so tasks from this month in any year are titled
                 // "This Month".
-                if (N1.FirstOrDefault().Date.Month == DateTime.Today.Month)
+                if (monthTasks.FirstOrDefault().Date.Month == DateTime.Today.Month)
                 { GroupTitle = "This Month"; }
-                ClassTaskList.Add(new GroupTaskHeader(N1) { GroupTitle = GroupTitle });
+                ClassTaskList.Add(new GroupTaskHeader(monthTasks) { GroupTitle = GroupTitle });
             }
             UpdateUserPromt();
         }
@@ -78,10 +78,10 @@ namespace SolsaVex.ViewModel
 
                 // Read state comes from the local database and is set on each task before
                 // grouping, so the groups show it.
-                foreach (ClassTask N1 in ClassTaskListALL)
-                    N1.IsAlreadyRead = ResultManager.IsClassTaskAlreadyRead(N1.ClassTaskID);
+                foreach (ClassTask task in ClassTaskListALL)
+                    task.IsAlreadyRead = ResultManager.IsClassTaskAlreadyRead(task.ClassTaskID);
 
-                UpdateClassRoomList();
+                UpdateClassTaskList();
             }
             catch (Exception)
             {

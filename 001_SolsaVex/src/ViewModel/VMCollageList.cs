@@ -31,8 +31,8 @@ namespace SolsaVex.ViewModel
             // The existing collection is refilled so a bound view keeps the same instance and sees
             // every change.
             CollageList.Clear();
-            foreach (Collage N1 in CollageListAll)
-                CollageList.Add(N1);
+            foreach (Collage collage in CollageListAll)
+                CollageList.Add(collage);
             UpdateUserPromt();
         }
         /// <summary>

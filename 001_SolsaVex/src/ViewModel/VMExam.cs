@@ -180,8 +180,7 @@ namespace SolsaVex.ViewModel
         {
             get
             {
-                IEnumerable<Question> Questions = m_ExamQuestions.Where(data => !data.IsAttempted);
-                return Questions.Count() != 0;
+                return m_ExamQuestions.Where(data => !data.IsAttempted).Count() != 0;
             }
         }
 

@@ -28,8 +28,8 @@ namespace SolsaVex.ViewModel
         void UpdateJobList()
         {
             JobList.Clear();
-            foreach (Job N1 in JobListAll)
-                JobList.Add(N1);
+            foreach (Job job in JobListAll)
+                JobList.Add(job);
             UpdateUserPromt();
         }
 

@@ -34,11 +34,11 @@ namespace SolsaVex.ViewModel.VirtualClass
         public bool UpdateCreatedBy { get; set; } = true;
 
         /// <summary>
-        /// Param is stored as given. The pass-through properties below read it on every get.
+        /// InputClassRoom is stored as given. The pass-through properties below read it on every get.
         /// </summary>
-        public VMClassDetails(ClassRoom Param)
+        public VMClassDetails(ClassRoom InputClassRoom)
         {
-            ClassRoom = Param;
+            ClassRoom = InputClassRoom;
         }
 
         public string ClassRoomName
@@ -174,10 +174,10 @@ namespace SolsaVex.ViewModel.VirtualClass
             CourseTopicList.Clear ();
             foreach(Course course in CourseListAll)
             {
-                var l_Topics = await WebManager.GetCourseContentAsync (course.CourseID);
-                CourseTopicList.Add (new GroupCourseTopic(l_Topics.ToList()) { GroupTitle = course.Name,
-                    VideoCount = l_Topics.Select(x => x.Videos.Count).Sum(),
-                    ArticleCount = l_Topics.Select(x => x.Articles.Count).Sum()});
+                var topics = await WebManager.GetCourseContentAsync (course.CourseID);
+                CourseTopicList.Add (new GroupCourseTopic(topics.ToList()) { GroupTitle = course.Name,
+                    VideoCount = topics.Select(x => x.Videos.Count).Sum(),
+                    ArticleCount = topics.Select(x => x.Articles.Count).Sum()});
             }
             // IsRefreshNeeded reads the group count, so it is notified only after the list is
             // rebuilt.
@@ -338,7 +338,7 @@ namespace SolsaVex.ViewModel.VirtualClass
             {
                 // Compares references, so assigning a new object with equal contents still raises
                 // both notices.
-                if ((object)m_ClassRoomCreater != (object)value)
+                if (m_ClassRoomCreater != value)
                 {
                     m_ClassRoomCreater = value;
                     NotifyPropertyChanged ("ClassRoomCreater");
