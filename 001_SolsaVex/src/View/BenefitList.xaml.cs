@@ -30,13 +30,13 @@ namespace SolsaVex.View
         {
             // The button inherits its card's Benifit from the item template, so this finds the
             // clicked card's URL.
-            Benifit Info = (sender as Button).BindingContext as Benifit;
-            VMWebPage info = new VMWebPage()
+            Benifit selectedBenifit = (sender as Button).BindingContext as Benifit;
+            VMWebPage vmPage = new VMWebPage()
             {
-                WebPageURL = Info.URL,
+                WebPageURL = selectedBenifit.URL,
                 ShowAds = false
             };
-            Navigation.PushAsync(new WebPage(info));
+            Navigation.PushAsync(new WebPage(vmPage));
         }
     }
 }

@@ -70,14 +70,14 @@ namespace SolsaVex.View
             {
                 // ContentList is a ToList copy, and CurrentIndex points into that copy so the web
                 // page can step through neighbouring items.
-                VMWebPage ViewModel = new VMWebPage() {
+                VMWebPage WebPageViewModel = new VMWebPage() {
                     WebPageURL = Selection.URL,
                     Context = ContextID.TopicContent,
                     ContentList = this.ViewModel.TopicVideoList.ToList(),
                     CurrentIndex = this.ViewModel.TopicVideoList.IndexOf(Selection),
                     CourseName = m_Course.Name,
                 };
-                Navigation.PushAsync(new WebPage(ViewModel));
+                Navigation.PushAsync(new WebPage(WebPageViewModel));
 
                 // Article events carry the course name, while video events carry only the item
                 // name.
@@ -93,14 +93,14 @@ namespace SolsaVex.View
             TopicContent Selection = e.CurrentSelection.FirstOrDefault() as TopicContent;
             if (Selection != null)
             {
-                VMWebPage ViewModel = new VMWebPage() {
+                VMWebPage WebPageViewModel = new VMWebPage() {
                     WebPageURL = Selection.URL,
                     Context = ContextID.TopicContent,
                     ContentList = this.ViewModel.TopicArticleList.ToList(),
                     CurrentIndex = this.ViewModel.TopicArticleList.IndexOf(Selection),
                     CourseName = m_Course.Name,
                 };
-                Navigation.PushAsync(new WebPage(ViewModel));
+                Navigation.PushAsync(new WebPage(WebPageViewModel));
 
                 if (Selection.Type == ContentType.Article)
                     AppEvents.Instance.LogSelectContentEvent("Article", m_Course.Name + " : " + Selection.Name);
@@ -114,11 +114,11 @@ namespace SolsaVex.View
             if (Selection != null)
             {
                 // The topic list is passed as it is, without a ToList copy.
-                VMTopicContentList ViewModel = new VMTopicContentList() {
+                VMTopicContentList TopicViewModel = new VMTopicContentList() {
                     CourseTopicList = this.ViewModel.CourseTopicList,
                     CurrentIndex = this.ViewModel.CourseTopicList.IndexOf(Selection),
                 };
-                Navigation.PushAsync(new TopicContentList(ViewModel, m_Course) {
+                Navigation.PushAsync(new TopicContentList(TopicViewModel, m_Course) {
                     Title = m_Course.Name + " Topics",
                 });
                 AppEvents.Instance.LogSelectContentEvent("Course", Selection.Name);
@@ -128,9 +128,9 @@ namespace SolsaVex.View
         async void OnShareCourseAsync(object sender, EventArgs e)
         {
             // The share link is awaited first so the share sheet always receives it.
-            var m_URL = await DynamicLinkManager.ShareCourse(m_Course.CourseID);
+            var DynamicLink = await DynamicLinkManager.ShareCourse(m_Course.CourseID);
             await Share.RequestAsync(new ShareTextRequest{
-                    Uri = m_URL,
+                    Uri = DynamicLink,
                     Subject = String.Format(CBResource.SharingCourseSubject, m_Course.Name),
                     Text = String.Format(CBResource.SharingCourseMessage, m_Course.Name),
                     Title = String.Format(CBResource.SharingCourseTitle, m_Course.Name)
@@ -142,12 +142,12 @@ namespace SolsaVex.View
         {
             // The course ID is appended as a query-string value to the server URL.
             string ContributeURL = PlatformD.Instance.GetServerURL() + "/Home/AddQuestion?CourseID=" + m_Course.CourseID.ToString();
-            VMWebPage ViewModel = new VMWebPage(){
+            VMWebPage WebPageViewModel = new VMWebPage(){
                 WebPageURL = ContributeURL,
                 ShowAds = false,
             };
 
-            Navigation.PushAsync(new WebPage(ViewModel));
+            Navigation.PushAsync(new WebPage(WebPageViewModel));
         }
 
         void PracticeMCQs_Cliecked(System.Object sender, EventArgs e)

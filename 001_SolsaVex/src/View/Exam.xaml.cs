@@ -125,7 +125,7 @@ namespace SolsaVex.View
             Int32 Accuracy = m_Context.Score * 100 / m_Context.m_ExamQuestions.Count;
             // Counts questions whose IsAttempted flag is set. This count feeds Attempted and Wrong
             // below.
-            IEnumerable<Question> SkippedQuestions = m_Context.m_ExamQuestions.Where(data => data.IsAttempted);
+            IEnumerable<Question> AttemptedQuestions = m_Context.m_ExamQuestions.Where(data => data.IsAttempted);
             Color colour = Color.FromHex("#f98686");
             String Result = "Fail";
             String Message = "Nice try, Try again for better result";
@@ -136,19 +136,17 @@ namespace SolsaVex.View
                 Message = "Keep it up ,Good work!";
             }
 
-            List<Question> resultQuetions = m_Context.m_ExamQuestions;
-
             VMExamResult result = new VMExamResult()
             {
                 UserPromtColor = colour,
                 Result = Result,
                 Correct = string.Format(" {0}/{1}", m_Context.Score, m_Context.m_ExamQuestions.Count),
                 Message = Message,
-                Attempted = string.Format(" {0}/{1}", SkippedQuestions.Count(), m_Context.m_ExamQuestions.Count),
-                Wrong = string.Format(" {0}/{1}", SkippedQuestions.Count() - m_Context.Score, m_Context.m_ExamQuestions.Count),
+                Attempted = string.Format(" {0}/{1}", AttemptedQuestions.Count(), m_Context.m_ExamQuestions.Count),
+                Wrong = string.Format(" {0}/{1}", AttemptedQuestions.Count() - m_Context.Score, m_Context.m_ExamQuestions.Count),
                 Accuracy = string.Format(" {0}%", Accuracy),
                 ExamName = m_Context.CourseName,
-                ResultQuetionList = resultQuetions,
+                ResultQuetionList = m_Context.m_ExamQuestions,
                 ShowResult = m_Context.IsResultVisible,
             };
 
@@ -194,11 +192,9 @@ namespace SolsaVex.View
                 TimeSpan diff = DateTime.Now - m_Context.DisappearTime;
                 // Only whole seconds are added, so an absence of 7.8 seconds adds 7.
                 m_Context.ExitTime = m_Context.ExitTime.Add(TimeSpan.FromSeconds((int)diff.TotalSeconds));
-                TimeSpan s = new TimeSpan();
-                s = s.Add(TimeSpan.FromSeconds(5));
                 // The threshold is inclusive, so an absence of exactly 5 seconds counts toward
                 // ExitCount5_Plus.
-                if (diff.TotalSeconds >= s.TotalSeconds)
+                if (diff.TotalSeconds >= 5)
                 {
                     m_Context.ExitCount5_Plus++;
                 }

@@ -36,7 +36,7 @@ namespace SolsaVex.View
                 DisplayAlert(CBResource.DANoContactsAlert, CBResource.DAPreferEmailLogin, CBResource.TextOK);
                 return;
             }
-            var selectedExam = (e.CurrentSelection as IEnumerable<object>)?.FirstOrDefault() as Test;
+            var selectedExam = e.CurrentSelection.FirstOrDefault() as Test;
             if (selectedExam != null)
             {
                 var examStartData = new VMExamStart(selectedExam);

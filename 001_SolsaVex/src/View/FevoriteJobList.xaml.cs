@@ -33,16 +33,15 @@ namespace SolsaVex.View
        
         void Remove_Clicked(object sender, System.EventArgs e)
         {
-            string toastMessage = CBResource.ToastJobRemoved;
-            PlatformD.Instance.ShowTostMessage(toastMessage);
+            PlatformD.Instance.ShowTostMessage(CBResource.ToastJobRemoved);
          
             var image = sender as ImageButton;
             // The row's DataTemplate makes the button's BindingContext the Job shown in that row.
-            var product = image.BindingContext as Job;
+            var job = image.BindingContext as Job;
            
-                ResultManager.DeleteFavoriteJobAt(product.JobID);
+                ResultManager.DeleteFavoriteJobAt(job.JobID);
             // Single throws unless exactly one listed job has this JobID.
-            ViewModel.SavedJobList.Remove(ViewModel.SavedJobList.Single(a => a.JobID == product.JobID));
+            ViewModel.SavedJobList.Remove(ViewModel.SavedJobList.Single(a => a.JobID == job.JobID));
             // Recompute the empty-list prompt, since this removal may have emptied the list.
             ViewModel.UpdateUserPromt();
         }

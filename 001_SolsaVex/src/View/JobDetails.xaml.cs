@@ -52,11 +52,11 @@ namespace SolsaVex.View
             //A CHECK IF THE USER HAVE RESUME FILE, IF NOT PUMP HIM TO EDIT PROFILE
             if (SettingsManager.ResumeFileName == "")
             {
-                bool isrightWay = await DisplayAlert(CBResource.DisplayAlertSendMail, CBResource.DisplayAlertMassage,
+                bool openProfile = await DisplayAlert(CBResource.DisplayAlertSendMail, CBResource.DisplayAlertMassage,
                     CBResource.TextOK, CBResource.DisplayAlertSkip);
                 // Choosing skip carries on and sends the mail without an attachment. Choosing OK
                 // leaves to edit the profile and sends nothing.
-                if (isrightWay)
+                if (openProfile)
                 {
                     await Navigation.PushAsync(new EditUserProfile(new VMUserProfile()) { Title = "Edit Profile" });
                     return;
@@ -165,16 +165,14 @@ namespace SolsaVex.View
             // updated to match what was written.
             if (ResultManager.IsJobSaved(m_Job.JobID))
             {
-                string JobRemovedmessage = CBResource.ToastJobRemoved;
-                PlatformD.Instance.ShowTostMessage(JobRemovedmessage);
+                PlatformD.Instance.ShowTostMessage(CBResource.ToastJobRemoved);
 
                 ResultManager.DeleteFavoriteJobAt(m_Job.JobID);
                 SaveJobImage.Source = "StarBorder.xml";
             }
             else
             {
-                string JobAddedmessage = CBResource.ToastJobSaved;
-                PlatformD.Instance.ShowTostMessage(JobAddedmessage);
+                PlatformD.Instance.ShowTostMessage(CBResource.ToastJobSaved);
 
                 SaveJobImage.Source = "Star.xml";
                 ResultManager.AddFavoriteJob(m_Job);

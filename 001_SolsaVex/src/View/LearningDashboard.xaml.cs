@@ -41,8 +41,8 @@ namespace SolsaVex.View
 
         void SearchJobHandler()
         {
-            CarouselPage mainPage = this.Parent as CarouselPage;
-            mainPage.CurrentPage = mainPage.Children[1];
+            CarouselPage dashboard = this.Parent as CarouselPage;
+            dashboard.CurrentPage = dashboard.Children[1];
         }
 
         void ExamsAndResultskHandler()
@@ -106,35 +106,35 @@ namespace SolsaVex.View
         async void ViceButtonClickedAsync(System.Object sender, System.EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            string UserViceCommand = await PlatformD.Instance.StartSpeechToText();
+            string UserVoiceCommand = await PlatformD.Instance.StartSpeechToText();
             ((Button)sender).IsEnabled = true;
 
-            if(UserViceCommand == "open search job")
+            if(UserVoiceCommand == "open search job")
             {
                 await Navigation.PushAsync(new JobList() { Title = CBResource.TitleSearchJobs });
             }
-            if (UserViceCommand == "open job")
+            if (UserVoiceCommand == "open job")
             {
                 await Navigation.PushAsync(new JobList() { Title = CBResource.TitleSearchJobs });
             }
-            if (UserViceCommand == "let's open search job")
+            if (UserVoiceCommand == "let's open search job")
             {
                 await Navigation.PushAsync(new JobList() { Title = CBResource.TitleSearchJobs });
             }
-            if (UserViceCommand == "open favourite job")
+            if (UserVoiceCommand == "open favourite job")
             {
                 await Navigation.PushAsync(new FevoriteJobList() { Title = "Fevorite Job" });
             }
-            if (UserViceCommand == "open setting")
+            if (UserVoiceCommand == "open setting")
             {
                 await Navigation.PushAsync(new Settings() { Title = CBResource.PageTitleSettings });
             }
 
-            if (UserViceCommand == "open history")
+            if (UserVoiceCommand == "open history")
             {
                 await Navigation.PushAsync(new ResultHistory() { Title = CBResource.PageTitleHistory });
             }
-            if (UserViceCommand == "open my profile")
+            if (UserVoiceCommand == "open my profile")
             {
                 await Navigation.PushAsync(new UserProfile() { Title = "Your Profile" });
 

@@ -77,11 +77,11 @@ namespace SolsaVex.View
                 }
                 else if (item.Title == CBResource.TitleHome)
                 {
-                    CarouselPage ContentPage = m_NavPage.CurrentPage as CarouselPage;
+                    CarouselPage dashboard = m_NavPage.CurrentPage as CarouselPage;
 
                     // Employees land on the second carousel child and every other user type on the
                     // first; this assumes the root page is a carousel with at least two children.
-                    ContentPage.CurrentPage = ContentPage.Children[SettingsManager.UserType == "Employee" ? 1 : 0];
+                    dashboard.CurrentPage = dashboard.Children[SettingsManager.UserType == "Employee" ? 1 : 0];
                 }
                 else
                 {

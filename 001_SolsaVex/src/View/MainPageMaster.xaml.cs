@@ -48,13 +48,13 @@ namespace SolsaVex.View
 				// type; the select handler must treat them separately.
 				MenuItems = new ObservableCollection<MainPageMenuItem>(new[]
 				{
-					 new MainPageMenuItem { Id = 1, Source = (ImageSource)(GetHomeImage()), Title = CBResource.TitleHome, TargetType = null },
-					 new MainPageMenuItem { Id = 2, Source = (ImageSource)GetProfile(), Title = CBResource.TitleUserProfile, TargetType = typeof(UserProfile) },
-					 new MainPageMenuItem { Id = 3, Source = (ImageSource)GetLogOff(), Title = CBResource.TitleLogoff, TargetType = null },
-					 new MainPageMenuItem { Id = 4, Source = (ImageSource)GetSettings(), Title = CBResource.TitleSettings, TargetType = typeof(Settings) },
-					 new MainPageMenuItem { Id = 5, Source = (ImageSource)GetBenefits(), Title= CBResource.TitleBenefits, TargetType = typeof(BenefitList)},
-					 new MainPageMenuItem { Id = 6, Source = (ImageSource)GetFeedback(), Title= CBResource.TitleFeedback, TargetType = null},
-					 new MainPageMenuItem { Id = 7, Source = (ImageSource)GetAbout(), Title= CBResource.TitleAbout, TargetType = typeof(UX.About)},
+					 new MainPageMenuItem { Id = 1, Source = GetHomeImage(), Title = CBResource.TitleHome, TargetType = null },
+					 new MainPageMenuItem { Id = 2, Source = GetProfile(), Title = CBResource.TitleUserProfile, TargetType = typeof(UserProfile) },
+					 new MainPageMenuItem { Id = 3, Source = GetLogOff(), Title = CBResource.TitleLogoff, TargetType = null },
+					 new MainPageMenuItem { Id = 4, Source = GetSettings(), Title = CBResource.TitleSettings, TargetType = typeof(Settings) },
+					 new MainPageMenuItem { Id = 5, Source = GetBenefits(), Title= CBResource.TitleBenefits, TargetType = typeof(BenefitList)},
+					 new MainPageMenuItem { Id = 6, Source = GetFeedback(), Title= CBResource.TitleFeedback, TargetType = null},
+					 new MainPageMenuItem { Id = 7, Source = GetAbout(), Title= CBResource.TitleAbout, TargetType = typeof(UX.About)},
 				});
 			}
 

@@ -99,12 +99,12 @@ namespace SolsaVex.View
         {
             string sURL = PlatformD.Instance.GetServerURL()
                         + "/Home/Feedback/" + m_ViewModel.CurrentQuestionID.ToString();
-            VMWebPage oVMWP = new VMWebPage
+            VMWebPage vmPage = new VMWebPage
             {
                 WebPageURL = sURL,
                 ShowAds = false
             };
-            Navigation.PushAsync(new WebPage(oVMWP));
+            Navigation.PushAsync(new WebPage(vmPage));
         }   //  Feedback_Clicked
 
         protected override void OnDisappearing()

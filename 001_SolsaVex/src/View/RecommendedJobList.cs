@@ -40,12 +40,12 @@ namespace SolsaVex.View
 		}
 		private void JobSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			var firstSelectedSaveJob = e.CurrentSelection.FirstOrDefault() as SolsaVex.Model.Job;
+			var selectedJob = e.CurrentSelection.FirstOrDefault() as SolsaVex.Model.Job;
 			// Selection is never cleared, so tapping the already selected job raises no
 			// SelectionChanged.
-			if (firstSelectedSaveJob != null)
+			if (selectedJob != null)
 			{
-				Navigation.PushAsync(new SolsaVex.View.JobDetails(firstSelectedSaveJob) { Title = SolsaVex.CBResource.TitleJobDetails });
+				Navigation.PushAsync(new SolsaVex.View.JobDetails(selectedJob) { Title = SolsaVex.CBResource.TitleJobDetails });
 			}
 
 		}

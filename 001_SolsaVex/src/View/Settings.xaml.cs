@@ -20,14 +20,14 @@ namespace SolsaVex.View
         private void Switch_Toggled(object sender, ToggledEventArgs e)
         {
             // Anything but a true IsDarkTheam falls back to Light.
-            AppLogic.Theme m_Theme = AppLogic.Theme.Light;
+            AppLogic.Theme SelectedTheme = AppLogic.Theme.Light;
 
             if (m_ViewModel.IsDarkTheam)
             {
-                m_Theme = AppLogic.Theme.Dark;
+                SelectedTheme = AppLogic.Theme.Dark;
             }
 
-            AppLogic.ThemeSetting.SetTheme(m_Theme);
+            AppLogic.ThemeSetting.SetTheme(SelectedTheme);
         }
     }
 }

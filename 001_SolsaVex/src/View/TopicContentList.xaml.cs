@@ -29,14 +29,14 @@ namespace SolsaVex.View
             {
                 if (selectedContent.Type == ContentType.Video)
                 {
-                    var xyz = m_ViewModel.CurrentTopic.TopicContentList.Where(x => x.GroupTitle == CBResource.OptionGroupVideos).FirstOrDefault();
-                    var vmPage = new VMWebPage() { WebPageURL = selectedContent.URL, Context = ContextID.TopicContent, ContentList = xyz, CurrentIndex = xyz.IndexOf(selectedContent), CourseName = m_Course.Name };
+                    var contentGroup = m_ViewModel.CurrentTopic.TopicContentList.Where(x => x.GroupTitle == CBResource.OptionGroupVideos).FirstOrDefault();
+                    var vmPage = new VMWebPage() { WebPageURL = selectedContent.URL, Context = ContextID.TopicContent, ContentList = contentGroup, CurrentIndex = contentGroup.IndexOf(selectedContent), CourseName = m_Course.Name };
                     Navigation.PushAsync(new WebPage(vmPage));
                 }
                 else
                 {
-                    var xyz = m_ViewModel.CurrentTopic.TopicContentList.Where(x => x.GroupTitle == CBResource.OptionGroupArticles).FirstOrDefault();
-                    var vmPage = new VMWebPage() { WebPageURL = selectedContent.URL, Context = ContextID.TopicContent, ContentList = xyz, CurrentIndex = xyz.IndexOf(selectedContent), CourseName = m_Course.Name };
+                    var contentGroup = m_ViewModel.CurrentTopic.TopicContentList.Where(x => x.GroupTitle == CBResource.OptionGroupArticles).FirstOrDefault();
+                    var vmPage = new VMWebPage() { WebPageURL = selectedContent.URL, Context = ContextID.TopicContent, ContentList = contentGroup, CurrentIndex = contentGroup.IndexOf(selectedContent), CourseName = m_Course.Name };
                     Navigation.PushAsync(new WebPage(vmPage));
                 }
 

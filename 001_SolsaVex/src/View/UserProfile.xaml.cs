@@ -40,14 +40,14 @@ namespace SolsaVex.View
                 await DisplayAlert(CBResource.DeviceNotSupportedAlert1, CBResource.DeviceNotSupportedAlert2, CBResource.TextOK);
                 return;
             }
-            Plugin.Media.Abstractions.PickMediaOptions cameraImageOptions = new Plugin.Media.Abstractions.PickMediaOptions()
+            Plugin.Media.Abstractions.PickMediaOptions pickPhotoOptions = new Plugin.Media.Abstractions.PickMediaOptions()
             {
                 PhotoSize = Plugin.Media.Abstractions.PhotoSize.Medium
             };
 
             try
             {
-                var SelectedImageFile = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(cameraImageOptions);
+                var SelectedImageFile = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(pickPhotoOptions);
 
                 // A null file means the user cancelled the picker; the current photo and setting
                 // stay unchanged.

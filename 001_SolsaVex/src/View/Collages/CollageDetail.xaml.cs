@@ -76,32 +76,31 @@ namespace SolsaVex.View.Collages
             }
             // Read the user's earlier rating before anything changes, because the upload, the
             // display update and the choice between add and update below all depend on it.
-            var Result = ResultManager.GetRating(m_Collage.CollageID, "Collage");
+            var PreviousRating = ResultManager.GetRating(m_Collage.CollageID, "Collage");
 
             WebManager.UploadRatings(new CollageRatingInfo
             {
                 CollageID = m_Collage.CollageID,
-                PreviousRating = Result,
+                PreviousRating = PreviousRating,
                 NewRating = (int)UserRating.Rating
             });
 
             // Update UI
-            m_Collage.UpdateRatings(Result, (int)UserRating.Rating);
+            m_Collage.UpdateRatings(PreviousRating, (int)UserRating.Rating);
 
             //Remove Popup
             RatingPopup.IsVisible = false;
 
             // A stored rating of 0 means this user has not rated this college yet, so a new local
             // record is added; otherwise the existing record is overwritten.
-            if (Result == 0)
+            if (PreviousRating == 0)
             {
-                var rObj = new RatingRecord
+                ResultManager.AddReating(new RatingRecord
                 {
                     EntityID = m_Collage.CollageID,
                     EntityType = "Collage",
                     LastRating = (int)UserRating.Rating
-                };
-                ResultManager.AddReating(rObj);
+                });
             }
             else
             {
@@ -115,7 +114,7 @@ namespace SolsaVex.View.Collages
             RatingPopup.IsVisible = false;
         }
 
-        void HandleEmailApplicationAsync()
+        void HandleEmailApplication()
         {
             IEmailTask EmailMessenger = CrossMessaging.Current.EmailMessenger;
 
@@ -126,8 +125,7 @@ namespace SolsaVex.View.Collages
                                         .To(m_Collage.Email)
                                         .Subject("");
 
-                var EmailBody = CBResource.EmailContactBody;
-                MessegeBuilder.Body(EmailBody);
+                MessegeBuilder.Body(CBResource.EmailContactBody);
 
                 EmailMessenger.SendEmail(MessegeBuilder.Build());
             }
@@ -156,7 +154,7 @@ namespace SolsaVex.View.Collages
             // cancelling the sheet returns the cancel text, which matches neither branch.
             if (Action == CBResource.JobOptionEmail)
             {
-                HandleEmailApplicationAsync();
+                HandleEmailApplication();
             }
             else if (Action == CBResource.JobOptionCall)
             {

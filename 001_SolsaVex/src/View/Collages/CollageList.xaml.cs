@@ -56,11 +56,11 @@ namespace SolsaVex.View.Collages
 		void CollageSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			// Null when the selection is cleared or not a Collage, so nothing opens then.
-			var s = (e.CurrentSelection.FirstOrDefault() as Collage);
-			if (s != null)
+			var collage = e.CurrentSelection.FirstOrDefault() as Collage;
+			if (collage != null)
 			{
-				this.Navigation.PushAsync(new CollageDetail(s){ Title = CBResource.TitleCollegeDetails });
-				QuavoVo.AppEvents.Instance.LogSelectContentEvent("College", s.Name);
+				this.Navigation.PushAsync(new CollageDetail(collage){ Title = CBResource.TitleCollegeDetails });
+				QuavoVo.AppEvents.Instance.LogSelectContentEvent("College", collage.Name);
 			}
 		}
 	}

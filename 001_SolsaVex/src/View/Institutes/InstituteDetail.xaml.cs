@@ -86,7 +86,7 @@ namespace SolsaVex.View.Institutes
             await Navigation.PushAsync(new WebPage(VM));
         }
 
-        void HandleEmailApplicationAsync()
+        void HandleEmailApplication()
         {
 
             var emailMessenger = CrossMessaging.Current.EmailMessenger;
@@ -96,9 +96,7 @@ namespace SolsaVex.View.Institutes
                 var email = new EmailMessageBuilder()
                   .To(m_Institute.Email)
                   .Subject("");
-                string Body = CBResource.EmailContactBody;
-               
-                email.Body(Body);
+                email.Body(CBResource.EmailContactBody);
                 emailMessenger.SendEmail(email.Build());
             }
         }
@@ -106,14 +104,14 @@ namespace SolsaVex.View.Institutes
         async void Contact_ClickedAsync(object sender, EventArgs e)
         {
             var Action = "";
-            var StrArray = m_Institute.ApplyOptions;
-            if (StrArray.Count() > 1)
+            var Options = m_Institute.ApplyOptions;
+            if (Options.Count() > 1)
             {
-                Action = await DisplayActionSheet(CBResource.Instituteoptionpromt, CBResource.JobApplicationCancelText, null, StrArray);
+                Action = await DisplayActionSheet(CBResource.Instituteoptionpromt, CBResource.JobApplicationCancelText, null, Options);
             }
-            else if (StrArray.Count() == 1)
+            else if (Options.Count() == 1)
             {
-                Action = StrArray[0];
+                Action = Options[0];
             }
             else
             {
@@ -122,7 +120,7 @@ namespace SolsaVex.View.Institutes
 
             if (Action == CBResource.JobOptionEmail)
             {
-                HandleEmailApplicationAsync();
+                HandleEmailApplication();
             }
             else if (Action == CBResource.JobOptionCall)
             {

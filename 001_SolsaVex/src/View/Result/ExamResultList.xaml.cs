@@ -29,7 +29,7 @@ namespace SolsaVex.View.Result
             // Taps on items that are not an ExamResult are ignored.
             if (result != null)
             {
-                VMWebPage vM = new VMWebPage
+                VMWebPage vm = new VMWebPage
                 {
                     ExamResultID = result.ExamResultID,
                     WebPageURL = result.URL,
@@ -37,7 +37,7 @@ namespace SolsaVex.View.Result
                     Context = ContextID.ExamResult
                 };
 
-                Navigation.PushAsync(new WebPage(vM));
+                Navigation.PushAsync(new WebPage(vm));
             }
         }
 

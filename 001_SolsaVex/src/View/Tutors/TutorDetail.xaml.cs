@@ -28,12 +28,12 @@ namespace SolsaVex.View.Tutors
         {
             // The share link is fetched before the share sheet opens, so the sheet waits for that
             // call to finish.
-            string ProductURL = await DynamicLinkManager.ShareTutor(m_Tutor.TutorID);
+            string DynamicLink = await DynamicLinkManager.ShareTutor(m_Tutor.TutorID);
             var Request = new ShareTextRequest();
             Request.Title = CBResource.SharingTutorTitle;
-            Request.Subject = string.Format(CBResource.SharingTutorSubject, m_Tutor.Name); ;
+            Request.Subject = string.Format(CBResource.SharingTutorSubject, m_Tutor.Name);
             Request.Text = string.Format(CBResource.SharingTutorMessage, m_Tutor.Name, m_Tutor.TotalRatings, m_Tutor.Address);
-            Request.Uri = ProductURL;
+            Request.Uri = DynamicLink;
             await Share.RequestAsync(Request);
             AppEvents.Instance.LogShareEvent("Tutor", m_Tutor.Name);
         }
@@ -103,21 +103,20 @@ namespace SolsaVex.View.Tutors
             await Navigation.PushAsync(new WebPage(VM));
         }
 
-        void HandleEmailApplicationAsync()
+        void HandleEmailApplication()
         {
-            var email = CrossMessaging.Current.EmailMessenger;
+            var emailMessenger = CrossMessaging.Current.EmailMessenger;
             // Devices without e-mail support do nothing here and show no message.
-            if (email.CanSendEmail)
+            if (emailMessenger.CanSendEmail)
             {
                 // Send simple e-mail to single receiver without attachments, CC, or BCC.
                 var emailMessageBuilder = new EmailMessageBuilder()
                   .To(m_Tutor.Email)
                   .Subject("");
 
-                string strBody = CBResource.EmailContactBody;
-                emailMessageBuilder.Body(strBody);
+                emailMessageBuilder.Body(CBResource.EmailContactBody);
 
-                email.SendEmail(emailMessageBuilder.Build());
+                emailMessenger.SendEmail(emailMessageBuilder.Build());
             }
         }
 
@@ -148,7 +147,7 @@ namespace SolsaVex.View.Tutors
             // alert; a cancelled sheet also matches neither.
             if (Action == CBResource.JobOptionEmail)
             {
-                HandleEmailApplicationAsync();
+                HandleEmailApplication();
             }
             else if (Action == CBResource.JobOptionCall)
             {

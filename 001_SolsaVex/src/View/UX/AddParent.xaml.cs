@@ -10,15 +10,15 @@ namespace SolsaVex.View.UX
     public partial class AddParent : ContentPage
     {
         /// <summary>
-        /// Gets the m parent b2 cid.
+        /// The B2C id of the parent who asked to be linked.
         /// </summary>
         public string ParentB2CID { get; private set; }
 
-        public AddParent(string m_ParentB2CID)
+        public AddParent(string InputParentB2CID)
         {
             InitializeComponent();
             // Kept so Approve can send it alongside the signed-in user's identifier.
-            ParentB2CID = m_ParentB2CID;
+            ParentB2CID = InputParentB2CID;
         }
 
         private void Cancel_Button_Clicked(object sender, EventArgs e)

@@ -28,10 +28,10 @@ namespace SolsaVex.View.VirtualClassRoom
         }
         async void ContentSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ClassRoom x = e.CurrentSelection.FirstOrDefault() as ClassRoom;
-            if (x != null)
+            ClassRoom classRoom = e.CurrentSelection.FirstOrDefault() as ClassRoom;
+            if (classRoom != null)
             {
-                await Navigation.PushAsync(new ClassContent(x) { Title = x.Name, });
+                await Navigation.PushAsync(new ClassContent(classRoom) { Title = classRoom.Name, });
 
             }
         }

@@ -16,10 +16,10 @@ namespace SolsaVex.View.VirtualClassRoom
         private ClassRoom m_ClassRoom;
         private VMClassDetails m_VMClassDetails;
 
-        public ClassContent(ClassRoom Param)
+        public ClassContent(ClassRoom InputClassRoom)
         {
             InitializeComponent();
-            m_ClassRoom = Param;
+            m_ClassRoom = InputClassRoom;
             m_VMClassDetails = new VMClassDetails(m_ClassRoom);
             m_VMClassDetails.OnEnrollmentStatusChangedEvent += OnEnrollmentStatusChanged;
 

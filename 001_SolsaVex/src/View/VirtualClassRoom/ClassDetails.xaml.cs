@@ -21,10 +21,10 @@ namespace SolsaVex.View.VirtualClassRoom
         /// </summary>
         VMClassDetails m_ViewModel;
 
-        public ClassDetails(VMClassDetails Param)
+        public ClassDetails(VMClassDetails ViewModel)
         {
             InitializeComponent();
-            m_ViewModel = Param;
+            m_ViewModel = ViewModel;
             this.BindingContext = m_ViewModel;
             GetCreaterDetails();
 

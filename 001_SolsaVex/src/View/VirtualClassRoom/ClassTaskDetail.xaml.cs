@@ -18,7 +18,7 @@ namespace SolsaVex.View.VirtualClassRoom
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ClassTaskDetail : ContentPage
     {
-        MultipartFormDataContent content { get; set; }
+        MultipartFormDataContent SubmissionContent { get; set; }
         public VMClassTaskDetail VMModel { get; set; }
         public ClassTaskDetail(ClassTask classTask)
         {
@@ -51,7 +51,7 @@ namespace SolsaVex.View.VirtualClassRoom
             try
             {
                 var maxValue = 1f;
-                var progressmax = 10f;
+                var progressSteps = 10f;
                 bool istimerRunning = true;
                 var progress = 0.0f;
                 Submission submission = null;
@@ -65,7 +65,7 @@ namespace SolsaVex.View.VirtualClassRoom
                     }
                     else
                     {
-                        progress += maxValue / progressmax;
+                        progress += maxValue / progressSteps;
                         UploadProgressBar.ProgressTo(progress, 500, Easing.Linear);
                     }
                     return istimerRunning;
@@ -79,20 +79,20 @@ namespace SolsaVex.View.VirtualClassRoom
                 }
 
                 this.VMModel.ShowProgressBar = true;
-                content = new MultipartFormDataContent();
-                content.Add(new StreamContent(file.GetStream()), "File", file.FileName);
-                var myContent = new StringContent(VMModel.ClassTaskID.ToString());
+                SubmissionContent = new MultipartFormDataContent();
+                SubmissionContent.Add(new StreamContent(file.GetStream()), "File", file.FileName);
+                var classTaskID = new StringContent(VMModel.ClassTaskID.ToString());
                 var myUserID = new StringContent(B2CAuthService.CurrentUser.UserIdentifier);
                 var comment = new StringContent(VMModel.Submission?.Comment == null ? "" : VMModel.Submission.Comment);
                 var url = new StringContent(VMModel.Submission?.URL == null ? "" : VMModel.Submission.URL);
-                var SubmissionID = new StringContent((VMModel.Submission?.SubmissionID ?? 0).ToString());
-                content.Add(myContent, "classTaskID");
-                content.Add(myUserID, "MemberID");
-                content.Add(comment, "Comment");
-                content.Add(url, "URL");
-                content.Add(SubmissionID, "SubmissionID");
+                var submissionID = new StringContent((VMModel.Submission?.SubmissionID ?? 0).ToString());
+                SubmissionContent.Add(classTaskID, "classTaskID");
+                SubmissionContent.Add(myUserID, "MemberID");
+                SubmissionContent.Add(comment, "Comment");
+                SubmissionContent.Add(url, "URL");
+                SubmissionContent.Add(submissionID, "SubmissionID");
 
-                submission = await WebManager.PostSubmissionAsync(content);
+                submission = await WebManager.PostSubmissionAsync(SubmissionContent);
 
                 if (submission == null)
                 {
@@ -110,7 +110,7 @@ namespace SolsaVex.View.VirtualClassRoom
             finally
             {
                 // Disposing the form also disposes the picked file's stream in it.
-                content?.Dispose();
+                SubmissionContent?.Dispose();
             }
         }
 

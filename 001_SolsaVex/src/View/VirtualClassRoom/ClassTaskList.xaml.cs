@@ -14,10 +14,10 @@ namespace SolsaVex.View.VirtualClassRoom
 	public partial class ClassTaskList : ContentPage
 	{
 		VMClassTaskList m_ViewModel { get; set; }
-		public ClassTaskList(ClassRoom Param)
+		public ClassTaskList(ClassRoom InputClassRoom)
 		{
 			InitializeComponent();
-			m_ViewModel = new VMClassTaskList(Param.ClassRoomID);
+			m_ViewModel = new VMClassTaskList(InputClassRoom.ClassRoomID);
 			BindingContext = m_ViewModel;
 			GetClassTaskList();
 			AppEvents.Instance.LogScreenviews("ClassTaskList");
@@ -34,20 +34,20 @@ namespace SolsaVex.View.VirtualClassRoom
 
 		void ClassTaskTapped(object sender, SelectionChangedEventArgs e)
 		{
-			ClassTask m_DataModelClassTask = e.CurrentSelection.FirstOrDefault() as ClassTask;
-			if (m_DataModelClassTask != null)
+			ClassTask classTask = e.CurrentSelection.FirstOrDefault() as ClassTask;
+			if (classTask != null)
 			{
-				this.Navigation.PushAsync(new ClassTaskDetail(m_DataModelClassTask) { Title = CBResource.ClassTaskDetailsPage });
+				this.Navigation.PushAsync(new ClassTaskDetail(classTask) { Title = CBResource.ClassTaskDetailsPage });
 
 				// Only the first open of an unread task adds a ClassTaskRecord, so later taps add
 				// no duplicates; setting the flag drives the check-mark icon.
-				if (!m_DataModelClassTask.IsAlreadyRead)
+				if (!classTask.IsAlreadyRead)
 				{
 					ResultManager.AddClassTask(new ClassTaskRecord
 					{
-						ClassTaskID = m_DataModelClassTask.ClassTaskID
+						ClassTaskID = classTask.ClassTaskID
 					});
-					m_DataModelClassTask.IsAlreadyRead = true;
+					classTask.IsAlreadyRead = true;
 				}
 			}
 		}

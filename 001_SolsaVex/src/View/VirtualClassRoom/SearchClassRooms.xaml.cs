@@ -46,7 +46,7 @@ namespace SolsaVex.View.VirtualClassRoom
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
             var item = (ModelCatagoryClassRooms)((Label)sender).BindingContext;
-           await Navigation.PushAsync(new AllClassRoom(item.CatagoryHeader) { Title = item.HeaderName.ToString() + " Class Rooms" });
+           await Navigation.PushAsync(new AllClassRoom(item.CatagoryHeader) { Title = item.HeaderName + " Class Rooms" });
         }
     }
 }
