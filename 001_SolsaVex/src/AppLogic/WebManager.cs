@@ -108,14 +108,21 @@ namespace SolsaVex.AppLogic
         }
 
         /// <summary>
-        /// The filter object is serialized to JSON, then encoded as standard Base64 and placed in
-        /// the URL path, escaped, since standard Base64 can contain '/', '+' and '='. For example,
-        /// the UTF-8 bytes of {"a":1} encode to eyJhIjoxfQ==, which is sent as eyJhIjoxfQ%3D%3D.
+        /// A value sent in a URL: its JSON, encoded as standard Base64 and then escaped, since
+        /// standard Base64 can contain '/', '+' and '='. For example, the UTF-8 bytes of {"a":1}
+        /// encode to eyJhIjoxfQ==, which is sent as eyJhIjoxfQ%3D%3D.
+        /// </summary>
+        static string EncodeForURL(object Value)
+        {
+            return Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(Value))));
+        }
+
+        /// <summary>
+        /// The filter is placed in the URL path, encoded by EncodeForURL.
         /// </summary>
         public async static Task<ObservableCollection<Job>> GetJobsAsync(JobFilters Filter)
         {
-            string serializedFilter = JsonConvert.SerializeObject(Filter);
-            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string encodedFilter = EncodeForURL(Filter);
             // This uses the same "/Job/{x}" route as GetJobAsync. The server must tell a Base64
             // filter apart from a numeric JobID by its content.
             string URL = string.Format("{0}/Job/{1}", BaseURL, encodedFilter);
@@ -151,8 +158,7 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static Task<ObservableCollection<Collage>> GetCollegesAsync(CollageFilters Filter)
         {
-            string serializedFilter = JsonConvert.SerializeObject(Filter);
-            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string encodedFilter = EncodeForURL(Filter);
             string URL = string.Format("{0}/Collage?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
@@ -183,8 +189,7 @@ namespace SolsaVex.AppLogic
 
         public async static Task<ObservableCollection<ExamResult>> GetExamResultsAsync(ExamResultFilters Filter)
         {
-            string serializedFilter = JsonConvert.SerializeObject(Filter);
-            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string encodedFilter = EncodeForURL(Filter);
             string URL = string.Format("{0}/ExamResults?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
@@ -215,8 +220,7 @@ namespace SolsaVex.AppLogic
 
         public async static Task<ObservableCollection<Tutor>> GetTutoresAsync(TutorFilters Filter)
         {
-            string serializedFilter = JsonConvert.SerializeObject(Filter);
-            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string encodedFilter = EncodeForURL(Filter);
             string URL = string.Format("{0}/Tutor?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
@@ -262,8 +266,7 @@ namespace SolsaVex.AppLogic
 
         public async static Task<ObservableCollection<Institute>> GetInstitutesAsync(InstituteFilters Filter)
         {
-            string serializedFilter = JsonConvert.SerializeObject(Filter);
-            string encodedFilter = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedFilter)));
+            string encodedFilter = EncodeForURL(Filter);
             string URL = string.Format("{0}/Institute?p1={1}", BaseURL, encodedFilter);
             string data = await CallRestAsync(URL);
 
@@ -298,8 +301,7 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static void PostTestResult(TestResult Result)
         {
-            string serializedResult = JsonConvert.SerializeObject(Result);
-            string encodedResult = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedResult)));
+            string encodedResult = EncodeForURL(Result);
             string URL = string.Format("{0}/TestResult?p1={1}", BaseURL, encodedResult);
             await CallRestAsync(URL);
         }
@@ -310,24 +312,21 @@ namespace SolsaVex.AppLogic
         /// </summary>
         public async static void UploadRatings(CollageRatingInfo Rating)
         {
-            string serializedRating = JsonConvert.SerializeObject(Rating);
-            string encodedRating = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRating)));
+            string encodedRating = EncodeForURL(Rating);
             string URL = string.Format("{0}/CollageRating?p1={1}", BaseURL, encodedRating);
             await CallRestAsync(URL);
         }
 
         public async static void UploadRatings(InstituteRatingInfo Rating)
         {
-            string serializedRating = JsonConvert.SerializeObject(Rating);
-            string encodedRating = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRating)));
+            string encodedRating = EncodeForURL(Rating);
             string URL = string.Format("{0}/InstituteRating?p1={1}", BaseURL, encodedRating);
             await CallRestAsync(URL);
         }
 
         public async static void UploadRatings(TutorRatingInfo Rating)
         {
-            string serializedRating = JsonConvert.SerializeObject(Rating);
-            string encodedRating = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRating)));
+            string encodedRating = EncodeForURL(Rating);
             string URL = string.Format("{0}/TutorRating?p1={1}", BaseURL, encodedRating);
             await CallRestAsync(URL);
 
@@ -637,13 +636,12 @@ namespace SolsaVex.AppLogic
 
         /// <summary>
         /// This is a GET, even though the name reads as a post. The request is Base64 in the path,
-        /// escaped as in GetJobsAsync. An empty reply maps to NotEnrolled here,
+        /// encoded by EncodeForURL. An empty reply maps to NotEnrolled here,
         /// whereas GetClassEnrollmentStatusAsync maps it to Unknown.
         /// </summary>
         public async static Task<ClassEnrollmentStatus> PostClassRequestSendingAsync(ClassJoinRequst joinRequest)
         {
-            string serializedRequest = JsonConvert.SerializeObject(joinRequest);
-            string encodedData = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedRequest)));
+            string encodedData = EncodeForURL(joinRequest);
             string URL = string.Format("{0}/ClassRooms/{1}/PostClassJoinRequst", BaseURL, encodedData);
             string data = await CallRestAsync(URL);
 
